@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Globalization;
 using System.Net;
 using System.Text;
@@ -17,7 +18,7 @@ namespace Melvimex.ExtensionMethods
 		/// Null until set.
 		/// </summary>
 		private static IWebProxy defaultWebProxy;
-		private static string[] byteFormats = new string[] { "Bytes", "KB", "MB", "TB", "PB", "EB" };
+		private static string[] byteFormats = new string[] { "Bytes", "KB", "MB", "GB", "TB", "PB", "EB" };
 		private static Dictionary<string, string> mimeTypes = new Dictionary<string, string>();
 
 		static ExtensionMethodsSettings()
@@ -27,6 +28,17 @@ namespace Melvimex.ExtensionMethods
 			// CurrentUICulture do not reach DefaultCulture.
 			defaultCulture = CultureInfo.CurrentUICulture;
 			defaultBufferSize = 4096;
+
+			// The list stored inside the dll: one ".extension=type" a line.
+			using (StreamReader reader = new StreamReader(typeof(ExtensionMethodsSettings).Assembly.GetManifestResourceStream("Melvimex.ExtensionMethods.MimeTypes.txt")))
+			{
+				string line;
+				while ((line = reader.ReadLine()) != null)
+				{
+					string[] parts = line.Split('=');
+					if (parts.Length == 2) mimeTypes[parts[0].Trim().ToLower()] = parts[1].Trim();
+				}
+			}
 		}
 
 		public static Encoding DefaultEncoding

@@ -650,6 +650,19 @@ namespace Melvimex.ExtensionMethods
             
         }
 
+        /// <summary>
+        /// True when the string is null, empty or only whitespace
+        /// </summary>
+        public static bool IsEmpty(this string str)
+        {
+            return str.TrimToNull() == null;
+        }
+
+        public static bool IsNotEmpty(this string str)
+        {
+            return !str.IsEmpty();
+        }
+
         public static string ToHtmlNumberedString(this string str)
         {
             return ToHtmlNumberedString(str, true);

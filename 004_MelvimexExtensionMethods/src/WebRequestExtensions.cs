@@ -231,59 +231,77 @@ namespace Melvimex.ExtensionMethods
         }
 
         /// <summary>
-        /// Placeholder for uploading a file using an HttpWebRequest; currently performs no upload and returns <c>null</c>.
+        /// Uploads a file using an HttpWebRequest as a multipart/form-data post, under its form control name and content type.
         /// </summary>
         /// <param name="request">The WebRequest object (HttpWebRequest).</param>
         /// <param name="fileToUpload">The information relating to the file to upload.</param>
         /// <param name="headers">Custom headers as key/value pairs.</param>
-        /// <returns>Always <c>null</c>.</returns>
+        /// <returns>An object containing the outcome of the upload.</returns>
         public static FileTransferResponse UploadFile(this HttpWebRequest request, FileUploadInfo fileToUpload, NameValueCollection headers)
         {
-            return null;
+            return UploadFile(request, request.Credentials, ExtensionMethodsSettings.DefaultWebProxy, "POST", ExtensionMethodsSettings.DefaultBufferSize, new List<FileUploadInfo> { fileToUpload }, headers, null, null);
         }
 
         /// <summary>
-        /// Placeholder for uploading a list of files; currently performs no upload and returns <c>null</c>.
+        /// Uploads a list of files using an HttpWebRequest as one multipart/form-data post.
         /// </summary>
         /// <param name="request">The WebRequest object (HttpWebRequest).</param>
         /// <param name="filesToUpload">The list of files to upload.</param>
         /// <param name="uploadProgressHandler">A delegate for upload progress.</param>
-        /// <param name="downloadProgressHandler">A delegate for download progress after the upload.</param>
-        /// <returns>Always <c>null</c>.</returns>
+        /// <param name="downloadProgressHandler">A delegate for download progress of the response after the upload.</param>
+        /// <returns>An object containing the outcome of the upload.</returns>
         public static FileTransferResponse UploadFiles(this HttpWebRequest request, List<FileUploadInfo> filesToUpload, EventHandler<FileProgressEventArgs> uploadProgressHandler, EventHandler<FileProgressEventArgs> downloadProgressHandler)
         {
-            return null;
+            return UploadFile(request, request.Credentials, ExtensionMethodsSettings.DefaultWebProxy, "POST", ExtensionMethodsSettings.DefaultBufferSize, filesToUpload, null, uploadProgressHandler, downloadProgressHandler);
         }
 
         /// <summary>
-        /// Uploads a file by streaming its content into the request stream, then reads the status of the response.
+        /// Uploads files by streaming their content into the request stream as multipart/form-data, then reads the response.
         /// </summary>
         /// <param name="request">The WebRequest object.</param>
-        /// <param name="credentials">Not used.</param>
-        /// <param name="proxy">Not used.</param>
-        /// <param name="method">Not used.</param>
+        /// <param name="credentials">The credentials to authenticate the web request with.</param>
+        /// <param name="proxy">The proxy to use for the web request.</param>
+        /// <param name="method">The request method.</param>
         /// <param name="bufferSize">The filesystem buffer size.</param>
-        /// <param name="filePath">The local path of the file to upload.</param>
+        /// <param name="files">The files to upload.</param>
+        /// <param name="headers">Custom headers as key/value pairs, or <c>null</c>.</param>
         /// <param name="progressHandler">A delegate which will be called at regular intervals to update the caller with progress on the upload.</param>
+        /// <param name="downloadProgressHandler">A delegate which will be called while the response is read.</param>
         /// <returns>An object containing the outcome of the upload.</returns>
-        private static FileTransferResponse UploadFile(this WebRequest request, ICredentials credentials, IWebProxy proxy, string method, int bufferSize, string filePath, EventHandler<FileProgressEventArgs> progressHandler)
+        private static FileTransferResponse UploadFile(this WebRequest request, ICredentials credentials, IWebProxy proxy, string method, int bufferSize, List<FileUploadInfo> files, NameValueCollection headers, EventHandler<FileProgressEventArgs> progressHandler, EventHandler<FileProgressEventArgs> downloadProgressHandler)
         {
             long transferStart = DateTime.Now.Ticks;
             long totalBytes = 0;
             long completedLength = 0;
             long uploadTick = 0;
+            string filePath = null;
+            string boundary = "----------" + DateTime.Now.Ticks.ToString("x");
+
+            request.Credentials = credentials;
+            request.Proxy = proxy;
+            request.Method = method;
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
+            if (headers != null)
+            {
+                request.Headers.Add(headers);
+            }
+            foreach (FileUploadInfo file in files)
+            {
+                totalBytes += new FileInfo(file.FileName).Length;
+            }
 
             // Cache the request stream
             using (Stream output = request.GetRequestStream())
             {
+                // Initialize the upload tick
+                uploadTick = DateTime.Now.Ticks;
+
+                foreach (FileUploadInfo file in files)
                 // Read the file to upload
-                using (FileStream input = File.Open(filePath, FileMode.Open))
+                using (FileStream input = File.Open(file.FileName, FileMode.Open, FileAccess.Read))
                 {
-                    // Initialize the upload tick
-                    uploadTick = DateTime.Now.Ticks;
-                    
-                    // Set the total length to be uploaded
-                    totalBytes = input.Length;
+                    filePath = file.FileName;
+                    WriteText(output, string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"; filename=\"{2}\"\r\nContent-Type: {3}\r\n\r\n", boundary, file.FileUploadControlName, Path.GetFileName(file.FileName), file.ContentType));
 
                     // Fire the event for the first time
                     if (progressHandler != null)
@@ -313,19 +331,24 @@ namespace Melvimex.ExtensionMethods
                             // Check whether to cancel and return a cancelled result
                             if (args.Cancel)
                             {
+                                request.Abort();
                                 return new FileTransferResponse(FileTransferType.Upload, 0, string.Empty, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, DateTime.Now.Ticks - transferStart, DateTime.Now.Ticks - uploadTick, true);
                             }
                         }
                     }
+                    WriteText(output, "\r\n");
                 }
+                WriteText(output, "--" + boundary + "--\r\n");
+            }
 
-                // Capture the finish tick
-                long finishTick = DateTime.Now.Ticks;
+            // Capture the finish tick
+            long finishTick = DateTime.Now.Ticks;
 
-                // Determine the status code and description to return
-                int statusCode = 0;
-                string statusDescription = string.Empty;
-                WebResponse response = request.GetResponse();
+            // Determine the status code and description to return
+            int statusCode = 0;
+            string statusDescription = string.Empty;
+            using (WebResponse response = request.GetResponse())
+            {
                 FtpWebResponse ftpResponse = response as FtpWebResponse;
                 HttpWebResponse httpResponse = response as HttpWebResponse;
                 if (ftpResponse != null)
@@ -339,9 +362,28 @@ namespace Melvimex.ExtensionMethods
                     statusDescription = httpResponse.StatusDescription;
                 }
 
+                // Read the response, reporting its progress
+                using (Stream input = response.GetResponseStream())
+                {
+                    byte[] buffer = new byte[bufferSize];
+                    long responseLength = 0;
+                    int nBytesRead = 0;
+                    while ((nBytesRead = input.Read(buffer, 0, bufferSize)) > 0)
+                    {
+                        responseLength += nBytesRead;
+                        downloadProgressHandler.RaiseEventOnUIThread(request, new FileProgressEventArgs(FileTransferType.Download, request.RequestUri, response.ResponseUri, null, response.ContentLength, responseLength, DateTime.Now.Ticks - transferStart, DateTime.Now.Ticks - finishTick));
+                    }
+                }
+
                 // Return a response object to the caller with the outcome details of the operation
-                return new FileTransferResponse(FileTransferType.Upload, statusCode, statusDescription, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, finishTick - transferStart, finishTick - uploadTick, false);
+                return new FileTransferResponse(FileTransferType.Upload, statusCode, statusDescription, request.RequestUri, response.ResponseUri, filePath, totalBytes, completedLength, finishTick - transferStart, finishTick - uploadTick, false);
             }
+        }
+
+        private static void WriteText(Stream output, string text)
+        {
+            byte[] bytes = ExtensionMethodsSettings.DefaultEncoding.GetBytes(text);
+            output.Write(bytes, 0, bytes.Length);
         }
     }
 }

@@ -29,10 +29,10 @@ namespace Melvimex.ExtensionMethods
             {
                 if (bytes < Math.Pow(1024d, i))
                 {
-                    return string.Format("{1}{0:##.##} {2}", decimal.Divide((decimal)bytes, (decimal)Math.Pow(1024d, i - 1)), (isNegative ? "-" : string.Empty), ExtensionMethodsSettings.ByteFormats[i - 1]);
+                    return string.Format("{1}{0:0.##} {2}", decimal.Divide((decimal)bytes, (decimal)Math.Pow(1024d, i - 1)), (isNegative ? "-" : string.Empty), ExtensionMethodsSettings.ByteFormats[i - 1]);
                 }
             }
-            return string.Format("{1}{0:##.##} {2}", decimal.Divide((decimal)bytes, (decimal)Math.Pow(1024d, ExtensionMethodsSettings.ByteFormats.Length - 1)), (isNegative ? "-" : string.Empty), ExtensionMethodsSettings.ByteFormats[ExtensionMethodsSettings.ByteFormats.Length - 1]);
+            return string.Format("{1}{0:0.##} {2}", decimal.Divide((decimal)bytes, (decimal)Math.Pow(1024d, ExtensionMethodsSettings.ByteFormats.Length - 1)), (isNegative ? "-" : string.Empty), ExtensionMethodsSettings.ByteFormats[ExtensionMethodsSettings.ByteFormats.Length - 1]);
         }
     }
 }
