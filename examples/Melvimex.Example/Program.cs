@@ -1,7 +1,11 @@
 using System;
+using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net;
+using Melvimex.DataBinding;
 using Melvimex.ExtensionMethods;
+using Melvimex.LinqToCsv;
 
 namespace Melvimex.Example
 {
@@ -13,6 +17,7 @@ namespace Melvimex.Example
 		public static int Main(string[] args)
 		{
 			ExtensionMethods();
+			Core();
 			return 0;
 		}
 
@@ -33,6 +38,38 @@ namespace Melvimex.Example
 			FileTransferResponse download = WebRequest.Create(new Uri(source)).DownloadFile((ICredentials)null, null, saved);
 			Console.WriteLine("Download: " + download.CompletedLengthString + " -> " + File.ReadAllText(saved));
 			Console.WriteLine("As XML: " + new DateRange { From = new DateTime(2024, 1, 1), To = new DateTime(2024, 12, 31) }.ToXml().Length + " characters");
+		}
+
+		private static void Core()
+		{
+			Console.WriteLine("== 005 Melvimex core");
+			string csv = Path.GetTempFileName();
+			new CsvContext().Write(new[] { new DateRange { From = new DateTime(2024, 1, 1), To = new DateTime(2024, 6, 30) }, new DateRange { From = new DateTime(2023, 1, 1), To = new DateTime(2023, 3, 31) } }, csv);
+			Console.Write("CSV written:\n" + File.ReadAllText(csv));
+			SortableBindingList<DateRange> ranges = SortableBindingList<DateRange>.FromList(new CsvContext().Read<DateRange>(csv).ToList());
+			ranges.Sort("From", ListSortDirection.Ascending);
+			Console.WriteLine("Read back and sorted: " + string.Join(" | ", ranges.Select(r => r.From.ToShortDate("en-AU") + "-" + r.To.ToShortDate("en-AU"))));
+			try
+			{
+				File.WriteAllText(csv, "From,To\n2024-01-01,not a date\n");
+				new CsvContext().Read<DateRange>(csv).ToList();
+			}
+			catch (AggregatedException ex)
+			{
+				Console.WriteLine("Bad file: " + ex.Message.Replace(Environment.NewLine, " "));
+			}
+			Note note = new Note { Text = "first" };
+			note.BeginEdit();
+			note.Text = "second";
+			note.Undo();
+			Console.WriteLine("After undo: " + note.Text + ", can redo: " + note.CanRedo);
+			note.EndEdit();
+		}
+
+		public class Note : BindableObjectBase
+		{
+			private string text;
+			public string Text { get { return text; } set { text = value; OnPropertyChanged("Text"); } }
 		}
 
 		public class DateRange

@@ -21,6 +21,8 @@ namespace Melvimex.DataBinding
         /// <param name="obj"></param>
         public static void BeginEdit(this INotifyPropertyChanged obj)
         {
+            // Removing first keeps one subscription when BeginEdit is called again.
+            obj.PropertyChanged -= new PropertyChangedEventHandler(obj_PropertyChanged);
             obj.PropertyChanged += new PropertyChangedEventHandler(obj_PropertyChanged);
             EditableObjectHistory history = new EditableObjectHistory();
             // Entry 0 is the baseline. Undo never moves below it, and CancelEdit restores it.

@@ -171,6 +171,7 @@ namespace Melvimex.LinqToCsv
 
 				//return to beginning of stream if user wishes to scroll over enumerated set repeatedly
 				stream.BaseStream.Seek(0, SeekOrigin.Begin);
+				stream.DiscardBufferedData();
 			}
 
 			// Reader-only CsvStream; the writer side is null.
