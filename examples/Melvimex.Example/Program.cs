@@ -1,10 +1,12 @@
 using System;
 using System.ComponentModel;
+using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Net;
 using Melvimex.DataBinding;
 using Melvimex.ExtensionMethods;
+using Melvimex.Globalisation;
 using Melvimex.LinqToCsv;
 
 namespace Melvimex.Example
@@ -18,6 +20,7 @@ namespace Melvimex.Example
 		{
 			ExtensionMethods();
 			Core();
+			Globalisation();
 			return 0;
 		}
 
@@ -64,6 +67,39 @@ namespace Melvimex.Example
 			note.Undo();
 			Console.WriteLine("After undo: " + note.Text + ", can redo: " + note.CanRedo);
 			note.EndEdit();
+		}
+
+		/// <summary>
+		/// Makes a new database from a part's shipped schema, through the provider registered in
+		/// App.config (the SQL Server Compact stand-in), and returns its connection string.
+		/// </summary>
+		private static string CreateDatabase(string schemaFile, string path)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(path));
+			File.Delete(path);
+			using (DbConnection connection = DbProviderFactories.GetFactory("System.Data.SqlServerCe.3.5").CreateConnection())
+			{
+				connection.ConnectionString = "Data Source=" + path;
+				connection.Open();
+				DbCommand command = connection.CreateCommand();
+				command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, schemaFile));
+				command.ExecuteNonQuery();
+				return connection.ConnectionString;
+			}
+		}
+
+		private static void Globalisation()
+		{
+			Console.WriteLine("== 001 Globalisation");
+			GlobalisationHelper.ConnectionString = CreateDatabase("GlobalisationDB.sql", "/tmp/melvimex-example/Globalisation.sdf");
+			LinqHelper<DatabaseDataContext> helper = new LinqHelper<DatabaseDataContext> { ConnectionString = GlobalisationHelper.ConnectionString };
+			helper.Insert(new CountryInfo { CountryCode = "AU", CountryName = "Australia", AddressFields = "Street,Suburb,State", DiallingCode = 61 });
+			helper.Insert(new CountryInfo { CountryCode = "NZ", CountryName = "New Zealand", AddressFields = "Street,City", DiallingCode = 64 });
+			RegionInfo vic = helper.Insert(new RegionInfo { CountryCode = "AU", RegionName = "Victoria", RegionCode = "VIC" });
+			GlobalisationHelper.InsertDistrict(new DistrictInfo { RegionID = vic.RegionID, PostalCode = "3000" });
+			Console.WriteLine("Countries: " + string.Join(", ", GlobalisationHelper.GetCountryList().Select(c => c.CountryName + " (+" + c.DiallingCode + ")")));
+			Console.WriteLine("Region 'vic' in AU: " + GlobalisationHelper.GetRegion("AU", "vic").RegionName);
+			Console.WriteLine("Postcode 3000 in AU: " + string.Join(", ", GlobalisationHelper.GetDistrictsByPostCode("AU", "3000").Select(d => d.RegionInfo.RegionName)));
 		}
 
 		public class Note : BindableObjectBase
