@@ -157,11 +157,11 @@ namespace Melvimex.Prospecting
             // A ContactType value of 0 means no type filter. All keywords must match the primary
             // contact's FirstLastName, ignoring case.
             var q2 = q.ToList().AsQueryable().Where(d =>
-                    ((int)type == 0 || (int)d.PrimaryContact.ContactType == (int)type)
+                    ((int)type == 0 || (d.PrimaryContact != null && (int)d.PrimaryContact.ContactType == (int)type))
                     && (
                         (keywords == null || keywords.Length == 0)
                         ||
-                        (d.PrimaryContact.FirstLastName != null && keywords.All(s => d.PrimaryContact.FirstLastName.ContainsInsensitive(s)))
+                        (d.PrimaryContact != null && d.PrimaryContact.FirstLastName != null && keywords.All(s => d.PrimaryContact.FirstLastName.ContainsInsensitive(s)))
                     )
                 );
             // TotalRecords counts every match before Skip/Take are applied.
@@ -238,7 +238,7 @@ namespace Melvimex.Prospecting
                 return null;
             }
             // Copy the updated company properties (not including ID, contacts or locations)
-            result.CopyPropertiesFrom(company, "ID", "Contacts", "Locations", "Opportunities", "PrimaryContact", "PrimaryLocation", "ProspectStatus", "RecordStatus", "ProspectSource");
+            result.CopyPropertiesFrom(company, "ID", "Contacts", "Locations", "SalesOpportunities", "PrimaryContact", "PrimaryLocation", "ProspectStatus", "RecordStatus", "ProspectSource");
             db.SubmitChanges();
             return result;
         }

@@ -8,6 +8,7 @@ using Melvimex.DataBinding;
 using Melvimex.ExtensionMethods;
 using Melvimex.Globalisation;
 using Melvimex.LinqToCsv;
+using Melvimex.Prospecting;
 
 namespace Melvimex.Example
 {
@@ -21,6 +22,7 @@ namespace Melvimex.Example
 			ExtensionMethods();
 			Core();
 			Globalisation();
+			Prospecting();
 			return 0;
 		}
 
@@ -92,7 +94,7 @@ namespace Melvimex.Example
 		{
 			Console.WriteLine("== 001 Globalisation");
 			GlobalisationHelper.ConnectionString = CreateDatabase("GlobalisationDB.sql", "/tmp/melvimex-example/Globalisation.sdf");
-			LinqHelper<DatabaseDataContext> helper = new LinqHelper<DatabaseDataContext> { ConnectionString = GlobalisationHelper.ConnectionString };
+			LinqHelper<Melvimex.Globalisation.DatabaseDataContext> helper = new LinqHelper<Melvimex.Globalisation.DatabaseDataContext> { ConnectionString = GlobalisationHelper.ConnectionString };
 			helper.Insert(new CountryInfo { CountryCode = "AU", CountryName = "Australia", AddressFields = "Street,Suburb,State", DiallingCode = 61 });
 			helper.Insert(new CountryInfo { CountryCode = "NZ", CountryName = "New Zealand", AddressFields = "Street,City", DiallingCode = 64 });
 			RegionInfo vic = helper.Insert(new RegionInfo { CountryCode = "AU", RegionName = "Victoria", RegionCode = "VIC" });
@@ -100,6 +102,23 @@ namespace Melvimex.Example
 			Console.WriteLine("Countries: " + string.Join(", ", GlobalisationHelper.GetCountryList().Select(c => c.CountryName + " (+" + c.DiallingCode + ")")));
 			Console.WriteLine("Region 'vic' in AU: " + GlobalisationHelper.GetRegion("AU", "vic").RegionName);
 			Console.WriteLine("Postcode 3000 in AU: " + string.Join(", ", GlobalisationHelper.GetDistrictsByPostCode("AU", "3000").Select(d => d.RegionInfo.RegionName)));
+		}
+
+		private static void Prospecting()
+		{
+			Console.WriteLine("== 002 Prospecting");
+			// ProspectHelper's connection string comes from App.config's applicationSettings.
+			CreateDatabase("ProspectingDB.sql", "/tmp/melvimex-example/Prospecting.sdf");
+			Company company = new Company { TradingName = "Acme Fitness", CountryCode = "AU", PostalCode = "3000", OwnedBy = 1, CreatedBy = 1, CreatedDate = DateTime.Now, ProspectStatus = ProspectStatus.Prospect, MonthlyRecurring = 99m };
+			company.PrimaryContact = new CompanyContact { FirstName = "Jane", LastName = "Citizen", ContactType = ContactType.DecisionMaker };
+			company.SetPhoneNumber(new PhoneNumber { CountryCode = "61", AreaCode = "03", Number = "96541234" });
+			ProspectHelper.InsertCompany(company);
+			ProspectHelper.InsertOpportunity(new SalesOpportunity { ID = Guid.NewGuid(), AgencyID = 1, CompanyID = company.ID, CompanyName = company.TradingName, Title = "New website", ConsultantID = 1, ConsultantName = "Kim", Status = SalesOpportunityStatus.Open, ProjectedValue = 5000m, CreatedDate = DateTime.Now, CreatedBy = 1 });
+			company.InsertLogItem("Called Jane", "kim");
+			ListResponse<Company> found = ProspectHelper.SearchPeople(0, 10, 1, null, ContactType.DecisionMaker, "jane");
+			Company loaded = found.Items.Single();
+			Console.WriteLine("People search 'jane': " + found.TotalRecords + " -> " + loaded.TradingName + ", " + loaded.PrimaryContact.FirstLastName + ", " + loaded.DisplayPhoneNumber + ", yearly recurring " + loaded.TotalYearlyRecurring);
+			Console.WriteLine("Log: " + loaded.CompanyData.Logs.Single().Action + "; opportunities: " + string.Join(", ", loaded.SalesOpportunities.Select(o => o.Title + " (" + o.StatusText + ")")));
 		}
 
 		public class Note : BindableObjectBase
