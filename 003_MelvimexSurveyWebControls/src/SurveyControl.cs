@@ -380,7 +380,9 @@ namespace Melvimex.Survey.WebControls
 
                     case AnswerDisplayType.Instructions:
                     case AnswerDisplayType.ImageCaption:
-                    case AnswerDisplayType.StaticContent:
+                    case AnswerDisplayType.GeneralMessage:
+                    case AnswerDisplayType.StartMessage:
+                    case AnswerDisplayType.EndMessage:
                         container.Controls.Add(CreateDiv(question.QuestionText, "survey-message"));
                         break;
 
@@ -395,36 +397,36 @@ namespace Melvimex.Survey.WebControls
                         container.Controls.Add(matrixControl);
                         break;
 
-                    case AnswerDisplayType.ComboBoxList: 
+                    case AnswerDisplayType.DropDownList: 
                         container.Controls.Add(CreateDiv(question.QuestionText, "survey-question"));
                         var comboControl = CreateDiv(null, "survey-answer");
                         AddControls(comboControl, CreateDropDown(survey.SurveyCode, question, answer, bindAnswers));
                         container.Controls.Add(comboControl);
                         break;
                         
-                    case AnswerDisplayType.CheckBoxList:
+                    case AnswerDisplayType.Checkboxes:
                         container.Controls.Add(CreateDiv(question.QuestionText, "survey-question"));
                         var checkControl = CreateDiv(null, "survey-answer");
                         AddControls(checkControl, CreateCheckBoxes(survey.SurveyCode, question, answer, bindAnswers));
                         container.Controls.Add(checkControl);
                         break;
 
-                    case AnswerDisplayType.RadioButtonVertical:
+                    case AnswerDisplayType.RadioButtons:
                         container.Controls.Add(CreateDiv(question.QuestionText, "survey-question"));
                         var radioVControl = CreateDiv(null, "survey-answer");
                         AddControls(radioVControl, CreateRadioButtons(survey.SurveyCode, question, answer, RepeatDirection.Vertical, bindAnswers));
                         container.Controls.Add(radioVControl);
                         break;
 
-                    case AnswerDisplayType.RadioButtonHorizontal:
+                    case AnswerDisplayType.Scale:
                         container.Controls.Add(CreateDiv(question.QuestionText, "survey-question"));
                         var radioHControl = CreateDiv(null, "survey-answer");
                         AddControls(radioHControl, CreateRadioButtons(survey.SurveyCode, question, answer, RepeatDirection.Horizontal, bindAnswers));
                         container.Controls.Add(radioHControl);
                         break;
 
-                    case AnswerDisplayType.CheckBox:
-                    case AnswerDisplayType.Date:
+                    case AnswerDisplayType.Numeric:
+                    case AnswerDisplayType.DatePicker:
                     case AnswerDisplayType.Text:
                     case AnswerDisplayType.TextArea:
                         container.Controls.Add(CreateDiv(question.QuestionText, "survey-question"));
@@ -727,7 +729,7 @@ namespace Melvimex.Survey.WebControls
             switch (question.AnswerDisplayType)
             {
                     // When date format add expression
-                case AnswerDisplayType.Date:
+                case AnswerDisplayType.DatePicker:
                     // Ten characters fit dd/MM/yyyy. DateRegex also accepts one-digit days and
                     // months, and two-digit years.
                     text.MaxLength = 10;
@@ -745,7 +747,7 @@ namespace Melvimex.Survey.WebControls
                     break;
 
                     // When number format add expression
-                case AnswerDisplayType.CheckBox:
+                case AnswerDisplayType.Numeric:
                     text.MaxLength = 16;
                     text.CssClass = "survey-numeric";
                     if (!ReadOnly)
@@ -924,7 +926,9 @@ namespace Melvimex.Survey.WebControls
                     case AnswerDisplayType.Markup:
                     case AnswerDisplayType.Instructions:
                     case AnswerDisplayType.ImageCaption:
-                    case AnswerDisplayType.StaticContent:
+                    case AnswerDisplayType.GeneralMessage:
+                    case AnswerDisplayType.StartMessage:
+                    case AnswerDisplayType.EndMessage:
                         // Display-only questions produce no answer row. Setting the answer to null
                         // keeps it out of the list below.
                         answer = null;
@@ -966,9 +970,9 @@ namespace Melvimex.Survey.WebControls
                         }
                         break;
 
-                    case AnswerDisplayType.ComboBoxList:
-                    case AnswerDisplayType.RadioButtonVertical:
-                    case AnswerDisplayType.RadioButtonHorizontal:
+                    case AnswerDisplayType.DropDownList:
+                    case AnswerDisplayType.RadioButtons:
+                    case AnswerDisplayType.Scale:
                         var list = FindControlRecursive(this, GetControlID(survey.SurveyCode, question)) as ListControl;
                         if (list != null && list.SelectedItem != null)
                         {
@@ -996,7 +1000,7 @@ namespace Melvimex.Survey.WebControls
                         }
                         break;
 
-                    case AnswerDisplayType.CheckBoxList:
+                    case AnswerDisplayType.Checkboxes:
                         var checkBoxList = FindControlRecursive(this, GetControlID(survey.SurveyCode, question)) as ULCheckboxList;
                         if (checkBoxList == null)
                         {
@@ -1037,8 +1041,8 @@ namespace Melvimex.Survey.WebControls
                         answer.AnswerValue = answerValue.ToString();
                         break;
 
-                    case AnswerDisplayType.CheckBox:
-                    case AnswerDisplayType.Date:
+                    case AnswerDisplayType.Numeric:
+                    case AnswerDisplayType.DatePicker:
                     case AnswerDisplayType.Text:
                     case AnswerDisplayType.TextArea:
                         var textbox = FindControlRecursive(this, GetControlID(survey.SurveyCode, question)) as TextBox;

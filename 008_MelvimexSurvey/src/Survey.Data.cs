@@ -542,18 +542,19 @@ namespace Melvimex.Survey
                 {
                     var items = q.ResponseAnswers
                         .Where(a => !String.IsNullOrEmpty(a.AnswerValue))
-                        .OrderBy(a => a.AnswerValue)
+                        .Select(a => a.AnswerValue)
+                        .OrderBy(v => v)
                         .Distinct();
 
-                    foreach (ResponseAnswer ra in items)
+                    foreach (string value in items)
                     {
                         SurveyReportAnswer surveyReportAnswer = new SurveyReportAnswer();
-                        surveyReportAnswer.Answer = ra.AnswerValue;
+                        surveyReportAnswer.Answer = value;
 
                         surveyReportAnswer.Count = q.ResponseAnswers
-                            .Where(c => c.QuestionID == q.ID && c.AnswerValue == ra.AnswerValue).Count();
+                            .Where(c => c.QuestionID == q.ID && c.AnswerValue == value).Count();
 
-                        surveyReportAnswer.Percentage = (float)surveyReportAnswer.Count / (float)report.responses;
+                        surveyReportAnswer.Percentage = Percentage(surveyReportAnswer.Count, report.responses);
                         surveyReportQuestion.Answers.Add(surveyReportAnswer);
                     }
 
@@ -589,7 +590,7 @@ namespace Melvimex.Survey
                         }
 
                         surveyReportAnswer.Count = q.ResponseAnswers.Count;
-                        float percent = (float)scoreValues / (float)report.responses;
+                        float percent = Percentage(scoreValues, report.responses);
                         surveyReportAnswer.Percentage = (percent / q.MaxScore);
                     }
 
@@ -612,7 +613,7 @@ namespace Melvimex.Survey
                             .Where(c => c.QuestionID == q.ID && c.AnswerValue == a.AnswerValue).Count();
                     }
 
-                    surveyReportAnswer.Percentage = (float)surveyReportAnswer.Count / (float)report.responses;
+                    surveyReportAnswer.Percentage = Percentage(surveyReportAnswer.Count, report.responses);
                     surveyReportQuestion.Answers.Add(surveyReportAnswer);
                 }
 
@@ -620,24 +621,33 @@ namespace Melvimex.Survey
                 {
                     var items = q.ResponseAnswers
                         .Where(a => !String.IsNullOrEmpty(a.OtherValue))
-                        .OrderBy(a => a.OtherValue)
+                        .Select(a => a.OtherValue)
+                        .OrderBy(v => v)
                         .Distinct();
 
-                    foreach (ResponseAnswer ra in items)
+                    foreach (string value in items)
                     {
                         SurveyReportAnswer surveyReportAnswer = new SurveyReportAnswer();
-                        surveyReportAnswer.Answer = "Other: " + ra.OtherValue;
+                        surveyReportAnswer.Answer = "Other: " + value;
 
                         surveyReportAnswer.Count = q.ResponseAnswers
-                            .Where(c => c.QuestionID == q.ID && c.OtherValue == ra.OtherValue).Count();
+                            .Where(c => c.QuestionID == q.ID && c.OtherValue == value).Count();
                         
-                        surveyReportAnswer.Percentage = (float)surveyReportAnswer.Count / (float)report.responses;
+                        surveyReportAnswer.Percentage = Percentage(surveyReportAnswer.Count, report.responses);
                         surveyReportQuestion.Answers.Add(surveyReportAnswer);
                     }
                 }
             }
             
             return report;
+        }
+
+        /// <summary>
+        /// The share of the responses; 0 when there are none.
+        /// </summary>
+        private static float Percentage(int count, long responses)
+        {
+            return responses == 0 ? 0f : (float)count / (float)responses;
         }
 
         #endregion

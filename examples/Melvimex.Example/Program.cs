@@ -9,6 +9,7 @@ using Melvimex.ExtensionMethods;
 using Melvimex.Globalisation;
 using Melvimex.LinqToCsv;
 using Melvimex.Prospecting;
+using Melvimex.Survey;
 
 namespace Melvimex.Example
 {
@@ -23,6 +24,7 @@ namespace Melvimex.Example
 			Core();
 			Globalisation();
 			Prospecting();
+			Surveys();
 			return 0;
 		}
 
@@ -119,6 +121,25 @@ namespace Melvimex.Example
 			Company loaded = found.Items.Single();
 			Console.WriteLine("People search 'jane': " + found.TotalRecords + " -> " + loaded.TradingName + ", " + loaded.PrimaryContact.FirstLastName + ", " + loaded.DisplayPhoneNumber + ", yearly recurring " + loaded.TotalYearlyRecurring);
 			Console.WriteLine("Log: " + loaded.CompanyData.Logs.Single().Action + "; opportunities: " + string.Join(", ", loaded.SalesOpportunities.Select(o => o.Title + " (" + o.StatusText + ")")));
+		}
+
+		private static void Surveys()
+		{
+			Console.WriteLine("== 008 Survey");
+			SurveyHelpers.ConnectionString = CreateDatabase("SurveyDB.sql", "/tmp/melvimex-example/Survey.sdf");
+			Melvimex.Survey.Survey survey = SurveyHelpers.Admin.InsertSurvey(new Melvimex.Survey.Survey { Website = "example.org", Title = "Visitor survey", CreatedBy = "admin", SurveyStatus = SurveyStatusType.Active }, 6).Data;
+			Question visit = SurveyHelpers.Admin.InsertQuestion(new Question { SurveyID = survey.ID, DisplayIndex = 1, AnswerDisplayType = AnswerDisplayType.RadioButtons, QuestionText = "How was your visit?" }).Data;
+			foreach (string choice in new[] { "Good", "Poor" })
+				SurveyHelpers.Admin.InsertAnswer(new QuestionAnswer { QuestionID = visit.ID, AnswerValue = choice, DataType = AnswerDataType.None });
+			foreach (string[] answer in new[] { new[] { "a@example.org", "Good" }, new[] { "b@example.org", "Good" }, new[] { "c@example.org", "Poor" } })
+			{
+				Response response = SurveyHelpers.Runtime.SaveResponse(new Response { SurveyID = survey.ID, LookupField = "email", LookupValue = answer[0] }, new System.Collections.Generic.List<ResponseAnswer> { new ResponseAnswer { QuestionID = visit.ID, AnswerValue = answer[1] } });
+				SurveyHelpers.Runtime.MarkSurveyComplete(response);
+			}
+			Console.WriteLine("Survey code generated: " + survey.SurveyCode);
+			SurveyReport report = SurveyHelpers.Reports.GetSurveyReport(survey.SurveyCode, null, null);
+			foreach (SurveyReportQuestion q in report.Questions)
+				Console.WriteLine("Report, " + report.Responses + " responses: " + q.Question + " " + string.Join(", ", q.Answers.Select(a => a.Answer + " " + a.Count + " (" + a.Percentage.ToString("P0") + ")")));
 		}
 
 		public class Note : BindableObjectBase

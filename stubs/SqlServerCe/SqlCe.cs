@@ -49,7 +49,12 @@ namespace System.Data.SqlServerCe
 		public override string ServerVersion { get { return "3.5.8080.0"; } }
 		public override ConnectionState State { get { return Inner.State; } }
 		public override void ChangeDatabase(string databaseName) { throw new NotSupportedException(); }
-		public override void Open() { Inner.Open(); }
+		public override void Open()
+		{
+			Inner.Open();
+			// SQL Server enforces foreign keys and their cascades; SQLite does when asked.
+			using (SqliteCommand pragma = new SqliteCommand("PRAGMA foreign_keys = ON;", Inner)) pragma.ExecuteNonQuery();
+		}
 		public override void Close() { Inner.Close(); }
 
 		protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
@@ -133,9 +138,14 @@ namespace System.Data.SqlServerCe
 		{
 			sql = sql.Replace("[dbo].", "");
 			sql = Regex.Replace(sql, @"CONVERT\s*\(\s*\w+\s*,\s*@@IDENTITY\s*\)", "last_insert_rowid()", RegexOptions.IgnoreCase);
+			sql = Regex.Replace(sql, @"@@IDENTITY", "last_insert_rowid()", RegexOptions.IgnoreCase);
 			// An identity key becomes SQLite's own auto-increment key.
 			sql = Regex.Replace(sql, @"\b(BIG)?INT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\(\s*MAX\s*\)", "", RegexOptions.IgnoreCase);
+			// A rowversion column gets a new value on every insert and update, from a trigger.
+			sql = Regex.Replace(sql, @"CREATE\s+TABLE\s+\[?(\w+)\]?\s*\(([^;]*?)\[(\w+)\]\s+(ROWVERSION|TIMESTAMP)\b([^;]*?)\)\s*;", m =>
+				string.Format("CREATE TABLE [{0}] ({1}[{2}] BLOB DEFAULT (randomblob(8)){3});\nCREATE TRIGGER [{0}_{2}] AFTER UPDATE ON [{0}] BEGIN UPDATE [{0}] SET [{2}] = randomblob(8) WHERE rowid = NEW.rowid; END;",
+					m.Groups[1].Value, m.Groups[2].Value, m.Groups[3].Value, m.Groups[5].Value), RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\bCOUNT_BIG\s*\(", "COUNT(", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\bLEN\s*\(", "LENGTH(", RegexOptions.IgnoreCase);
