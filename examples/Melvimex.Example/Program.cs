@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using Melvimex.DataBinding;
 using Melvimex.ExtensionMethods;
+using Melvimex.Geocoder;
 using Melvimex.Globalisation;
 using Melvimex.LinqToCsv;
 using Melvimex.Prospecting;
@@ -25,6 +26,7 @@ namespace Melvimex.Example
 			Globalisation();
 			Prospecting();
 			Surveys();
+			Geocoder();
 			return 0;
 		}
 
@@ -140,6 +142,16 @@ namespace Melvimex.Example
 			SurveyReport report = SurveyHelpers.Reports.GetSurveyReport(survey.SurveyCode, null, null);
 			foreach (SurveyReportQuestion q in report.Questions)
 				Console.WriteLine("Report, " + report.Responses + " responses: " + q.Question + " " + string.Join(", ", q.Answers.Select(a => a.Answer + " " + a.Count + " (" + a.Percentage.ToString("P0") + ")")));
+		}
+
+		private static void Geocoder()
+		{
+			Console.WriteLine("== 007 Geocoder");
+			foreach (string[] address in new[] { new[] { "300 Collins Street", "Melbourne", "VIC", "3000" }, new[] { "1 Macquarie Street", "Sydney", "NSW", "2000" }, new[] { "1 Nowhere Road", "Atlantis", "XX", "0000" } })
+			{
+				GeocoderResult result = GeocoderHelper.GeocodeStreetAddress(address[0], address[1], address[2], address[3]);
+				Console.WriteLine(string.Join(" ", address) + ": " + (result.ErrorMessage == null ? result.Latitude + ", " + result.Longitude : "error: " + result.ErrorMessage));
+			}
 		}
 
 		public class Note : BindableObjectBase

@@ -1,0 +1,55 @@
+using System;
+using System.IO;
+using Melvimex.Geocoder;
+using Xunit;
+
+namespace Melvimex.Tests
+{
+	/// <summary>
+	/// GeocoderHelper asks its fixed service address; the hosts-file line that .ci/run writes
+	/// points that name at 127.0.0.1, where the stand-in under stubs/ answers on port 80.
+	/// </summary>
+	public class GeocoderTests
+	{
+		private static GeocoderService.Server StartService()
+		{
+			return new GeocoderService.Server(80, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "places.txt"));
+		}
+
+		[Fact]
+		public void GeocodeTwoAddresses()
+		{
+			using (StartService())
+			{
+				GeocoderResult perth = GeocoderHelper.GeocodeStreetAddress("100 St Georges Terrace", "Perth", "WA", "6000");
+				Assert.Null(perth.ErrorMessage);
+				Assert.Equal(-31.954993m, perth.Latitude);
+				Assert.Equal(115.857829m, perth.Longitude);
+				Assert.Equal("100 St Georges Terrace", perth.Street);
+				Assert.Equal("Perth", perth.City);
+				Assert.Equal("WA", perth.StateCode);
+				Assert.Equal("6000", perth.ZipCode);
+
+				GeocoderResult hobart = GeocoderHelper.GeocodeStreetAddress("5 Unknown Lane", "Hobart", "TAS", "7000", "my-app-id");
+				Assert.Equal(-42.882138m, hobart.Latitude);
+				Assert.Equal(147.327195m, hobart.Longitude);
+			}
+		}
+
+		[Fact]
+		public void UnknownAddressAndUnreachableServiceGiveAnError()
+		{
+			using (StartService())
+			{
+				GeocoderResult unknown = GeocoderHelper.GeocodeStreetAddress("1 Nowhere Road", "Atlantis", "XX", "0000");
+				Assert.NotNull(unknown.ErrorMessage);
+				Assert.Equal(0m, unknown.Latitude);
+				Assert.Null(unknown.City);
+			}
+
+			GeocoderResult unreachable = GeocoderHelper.GeocodeStreetAddress("1 Macquarie Street", "Sydney", "NSW", "2000");
+			Assert.NotNull(unreachable.ErrorMessage);
+			Assert.Null(unreachable.Street);
+		}
+	}
+}
