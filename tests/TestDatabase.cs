@@ -1,6 +1,10 @@
 using System;
 using System.Data.Common;
 using System.IO;
+using Xunit;
+
+// The parts keep their connection strings in static settings: test classes run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Melvimex.Tests
 {
@@ -10,6 +14,17 @@ namespace Melvimex.Tests
 	/// </summary>
 	public static class TestDatabase
 	{
+		/// <summary>
+		/// Under Mono, System.Web's first HttpUtility call swaps the configuration system for the
+		/// web one, which does not read this test assembly's config; the provider table is read
+		/// and kept before any test runs.
+		/// </summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
+		internal static void ReadProviderTable()
+		{
+			DbProviderFactories.GetFactoryClasses();
+		}
+
 		public static string Create(string schemaFile, string path = null)
 		{
 			path = path ?? Path.Combine(Path.GetTempPath(), "melvimex-" + Guid.NewGuid().ToString("N") + ".sdf");
@@ -26,5 +41,13 @@ namespace Melvimex.Tests
 			}
 			return connectionString;
 		}
+	}
+}
+
+namespace System.Runtime.CompilerServices
+{
+	[AttributeUsage(AttributeTargets.Method)]
+	internal sealed class ModuleInitializerAttribute : Attribute
+	{
 	}
 }
