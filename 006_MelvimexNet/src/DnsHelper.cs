@@ -111,14 +111,12 @@ namespace Melvimex.Net
                 ConnectionOptions options = new ConnectionOptions();
                 options.Username = dnsUserName;
                 options.Password = dnsPassword;
-                // This scope is built from dnsServer rather than from the MicrosoftDNS path that
-                // ConnectScope uses.
-                scope = new ManagementScope(dnsServer, options);
+                scope = new ManagementScope(managementPath, options);
 
             }
             else
             {
-                scope = new ManagementScope(dnsServer);
+                scope = new ManagementScope(managementPath);
             }
 
 
@@ -294,7 +292,8 @@ namespace Melvimex.Net
                 inParams["DnsServerName"] = dnsServer;
                 inParams["ContainerName"] = domain;
 
-                inParams["OwnerName"] = domain;
+                inParams["OwnerName"] = srvHost;
+                inParams["DomainName"] = srvData;
                 inParams["TTL"] = "3600";
 
                 ManagementBaseObject outparams = s.InvokeMethod("CreateInstanceFromPropertyData", inParams, null);

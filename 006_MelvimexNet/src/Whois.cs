@@ -15,7 +15,7 @@ namespace Melvimex.Net
     public static class Whois
     {
         /// <summary>
-        /// Relative file name only; nothing in this class reads it.
+        /// The default list of servers, which ships next to this assembly.
         /// </summary>
         private const string defaultWhoisIni = "WhoisServers.txt";
         private static WhoisServers serverList;
@@ -58,8 +58,7 @@ namespace Melvimex.Net
         /// </summary>
         public static void Initialize()
         {
-            serverList = new WhoisServers();
-            initialized = true;
+            Initialize(Path.Combine(Path.GetDirectoryName(new Uri(typeof(Whois).Assembly.CodeBase).LocalPath), defaultWhoisIni), false);
         }
 
         /// <summary>

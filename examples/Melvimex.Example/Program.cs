@@ -9,6 +9,7 @@ using Melvimex.ExtensionMethods;
 using Melvimex.Geocoder;
 using Melvimex.Globalisation;
 using Melvimex.LinqToCsv;
+using Melvimex.Net;
 using Melvimex.Prospecting;
 using Melvimex.Survey;
 
@@ -27,6 +28,7 @@ namespace Melvimex.Example
 			Prospecting();
 			Surveys();
 			Geocoder();
+			Net();
 			return 0;
 		}
 
@@ -151,6 +153,23 @@ namespace Melvimex.Example
 			{
 				GeocoderResult result = GeocoderHelper.GeocodeStreetAddress(address[0], address[1], address[2], address[3]);
 				Console.WriteLine(string.Join(" ", address) + ": " + (result.ErrorMessage == null ? result.Latitude + ", " + result.Longitude : "error: " + result.ErrorMessage));
+			}
+		}
+
+		private static void Net()
+		{
+			Console.WriteLine("== 006 Net");
+			// whois-servers.txt names the whois stand-in on 127.0.0.1 for .com and .au.
+			Whois.Initialize("whois-servers.txt", true);
+			foreach (string domain in new[] { "example.com", "no-such-name-here.com" })
+			{
+				WhoisResponse whois = Whois.WhoisLookup(domain);
+				Console.WriteLine("Whois " + domain + ": registered " + whois.IsRegistered + ", registrar " + whois.Registrar + ", expires " + whois.ExpiresDate + ", name servers " + whois.NameServer1 + " " + whois.NameServer2 + " (server " + whois.LookupUri + ")");
+			}
+			using (WebClientEx client = new WebClientEx(5000))
+			{
+				string page = client.DownloadString("http://where.yahooapis.com/geocode?q=Hobart%20TAS");
+				Console.WriteLine("WebClientEx download: " + page.Length + " characters");
 			}
 		}
 
