@@ -10,6 +10,7 @@ using Melvimex.Geocoder;
 using Melvimex.Globalisation;
 using Melvimex.LinqToCsv;
 using Melvimex.Net;
+using Melvimex.PlanetDomainAPI;
 using Melvimex.Prospecting;
 using Melvimex.Survey;
 
@@ -29,6 +30,7 @@ namespace Melvimex.Example
 			Surveys();
 			Geocoder();
 			Net();
+			Registrar();
 			return 0;
 		}
 
@@ -171,6 +173,18 @@ namespace Melvimex.Example
 				string page = client.DownloadString("http://where.yahooapis.com/geocode?q=Hobart%20TAS");
 				Console.WriteLine("WebClientEx download: " + page.Length + " characters");
 			}
+		}
+
+		private static void Registrar()
+		{
+			Console.WriteLine("== 009 PlanetDomainAPI");
+			// The registrar's test address reaches the stand-in through the hosts-file line.
+			PlanetDomainHelper helper = new PlanetDomainHelper { DefaultTechID = "1001", DefaultAdminID = "1001", DefaultBillingID = "1001" };
+			Console.WriteLine("example-shop.com available: " + helper.IsDomainAvailable("example-shop.com").Available + "; example.com available: " + helper.IsDomainAvailable("example.com").Available);
+			DomainRegisterResponse registered = helper.RegisterGTLDDomain("example-shop.com", 1, "Citizen", "Jane", "1 Main Street", "Carlton", "3053", "VIC", "AU", "+61.396541234", "jane@example.org", "jane.citizen", "Pa55word", "", "", "", "", PlanetDomainUserType.Individual, "AUD", "Pet?", "Rex");
+			Console.WriteLine("Register example-shop.com for a new owner: " + registered.Success + " " + registered.Status + "; available now: " + helper.IsDomainAvailable("example-shop.com").Available);
+			DomainRegisterResponse refused = helper.RegisterGTLDDomain("example-shop2.com", 1, "Citizen", "Jane", "1 Main Street", "Carlton", "3053", "VIC", "AU", "+61.396541234", "jane@example.org", "jane.citizen", "wrong", "", "", "", "", PlanetDomainUserType.Individual, "AUD", "Pet?", "Rex");
+			Console.WriteLine("Register with a wrong password: " + refused.Success + " " + refused.Operation + " " + refused.Status);
 		}
 
 		public class Note : BindableObjectBase
