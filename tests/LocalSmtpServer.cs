@@ -13,11 +13,13 @@ namespace Melvimex.Tests
 	/// </summary>
 	public sealed class LocalSmtpServer : IDisposable
 	{
-		private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		private readonly TcpListener listener;
 		public readonly List<string> Messages = new List<string>();
 
-		public LocalSmtpServer()
+		public LocalSmtpServer(int port = 0)
 		{
+			listener = new TcpListener(IPAddress.Loopback, port);
+			listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 			listener.Start();
 			new Thread(Serve) { IsBackground = true }.Start();
 		}

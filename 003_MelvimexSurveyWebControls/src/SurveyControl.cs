@@ -10,7 +10,6 @@ using System.Data;
 using System.Data.Linq;
 using System.Text;
 using System.Web.UI.WebControls.WebParts;
-using Melvimex.Survey.Data;
 using Melvimex.AspNet.Controls;
 using Melvimex.ExtensionMethods;
 
@@ -438,6 +437,24 @@ namespace Melvimex.Survey.WebControls
                         break;
                 }
             }
+
+            if (DisplayNavigationButtons)
+            {
+                var navigation = CreateDiv(null, "survey-navigation");
+                container.Controls.Add(navigation);
+
+                // Previous is offered once a page has been left behind in the page history.
+                if (PageNumbers.IndexOf(PageNumber) > 0)
+                {
+                    var backButton = new Button { ID = "SurveyBack", Text = BackButtonText, CssClass = "survey-back", CausesValidation = false };
+                    backButton.Click += backButton_Click;
+                    navigation.Controls.Add(backButton);
+                }
+
+                var submitButton = new Button { ID = "SurveyNext", Text = SubmitButtonText, CssClass = "survey-next" };
+                submitButton.Click += submit_Click;
+                navigation.Controls.Add(submitButton);
+            }
         }
 
         #endregion
@@ -446,8 +463,7 @@ namespace Melvimex.Survey.WebControls
 
         private void backButton_Click(object sender, EventArgs e)
         {
-            // Going back always jumps to page 0, not to LastPageNumber.
-            PageNumber = 0;
+            PageNumber = LastPageNumber;
             RenderSurvey(true);
         }
 
