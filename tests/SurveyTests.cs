@@ -12,9 +12,12 @@ namespace Melvimex.Tests
 
 	public class SurveyTests
 	{
+		private readonly string connectionString;
+
 		public SurveyTests()
 		{
-			SurveyHelpers.ConnectionString = TestDatabase.Create("SurveyDB.sql");
+			connectionString = TestDatabase.Create("SurveyDB.sql");
+			SurveyHelpers.ConnectionString = connectionString;
 		}
 
 		private static Survey NewSurvey(string code, string website = "example.org", string title = "Customer survey")
@@ -32,18 +35,13 @@ namespace Melvimex.Tests
 			return q;
 		}
 
-		private static void AddRule(Question q, Question source, DisplayRuleType type, string condition, int index = 0, bool stop = false)
+		private void AddRule(Question q, Question source, DisplayRuleType type, string condition, int index = 0, bool stop = false)
 		{
-			using (var db = new DatabaseDataContext(TestDatabaseConnection))
+			using (var db = new DatabaseDataContext(connectionString))
 			{
 				db.QuestionDisplayRules.InsertOnSubmit(new QuestionDisplayRule { QuestionID = q.ID, DisplayRule = type, DisplayRuleQuestionID = source.ID, DisplayRuleCondition = condition, ProcessingIndex = index, StopProcessing = stop });
 				db.SubmitChanges();
 			}
-		}
-
-		private static string TestDatabaseConnection
-		{
-			get { return (string)typeof(SurveyHelpers).GetField("connectionString", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null); }
 		}
 
 		private static Response Answer(Survey survey, string lookup, params object[] questionsAndAnswers)
