@@ -30,11 +30,11 @@ namespace Melvimex.Tests
 			site = Process.Start(new ProcessStartInfo("bash", "\"" + script + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
 			string line;
 			while ((line = site.StandardOutput.ReadLine()) != null && !line.StartsWith("Survey site:")) { }
-			for (int i = 0; i < 60; i++)
+			// nginx answers 502 until mono-fastcgi-server4 listens.
+			for (int i = 0; i < 120; i++)
 			{
 				try { Get("Survey.aspx"); return; }
-				catch (WebException ex) when (ex.Response == null) { Thread.Sleep(500); }
-				catch (WebException) { return; }
+				catch (WebException) { Thread.Sleep(500); }
 			}
 		}
 
