@@ -25,7 +25,7 @@ namespace Melvimex.ExtensionMethods
 					continue;
 
 				PropertyInfo targetProp = target.GetType().GetProperty(sourceProp.Name, BindingFlags.Public | BindingFlags.Instance);
-				if (targetProp == null || !targetProp.CanWrite || targetProp.GetSetMethod() == null || targetProp.GetIndexParameters().Length > 0
+				if (targetProp == null || targetProp.GetSetMethod() == null || targetProp.GetIndexParameters().Length > 0
 					|| !targetProp.PropertyType.IsAssignableFrom(sourceProp.PropertyType))
 					continue;
 
