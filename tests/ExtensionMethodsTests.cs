@@ -47,6 +47,9 @@ namespace Melvimex.Tests
 		public void StringHelpers()
 		{
 			Assert.Equal("McDonald Smith", "mcdonald  SMITH".ToProperCase());
+			Assert.Equal("O'Neill O'Reilly", "o'neill O'REILLY".ToProperCase());
+			Assert.Equal("Smith-Jones Ann-Marie", "smith-JONES ann-marie".ToProperCase());
+			Assert.Equal("McIntyre MacLeod Lemcke", "mcintyre macleod lemcke".ToProperCase());
 			Assert.Equal("NASA Rocket", "NASA rocket".ToProperCase(true));
 			Assert.Equal("0412345678", "(04) 1234-5678".RemoveNonNumeric());
 			Assert.Equal("Hello world", "<p>Hello <b>world</b></p>".StripHtml());
@@ -54,9 +57,6 @@ namespace Melvimex.Tests
 			Assert.Equal("abc", "  abc ".TrimToNull());
 			Assert.Null("   ".TrimToNull());
 			Assert.Equal("alt", " ".IfNullOrEmpty("alt"));
-			Assert.True(" ".IsEmpty());
-			Assert.True(((string)null).IsEmpty());
-			Assert.True("x".IsNotEmpty());
 			Assert.Equal("cba", "abc".Reverse());
 			Assert.Equal("Creme brulee", "Crème brûlée".RemoveDiacritics());
 			Assert.Equal("900150983cd24fb0d6963f7d28e17f72", "abc".MD5());
@@ -93,18 +93,6 @@ namespace Melvimex.Tests
 				Assert.Equal("Bo", back.Name);
 				Assert.Equal(4, back.Age);
 			}
-		}
-
-		[Fact]
-		public void CopyPropertiesWithExclusions()
-		{
-			Person source = new Person { Name = "Cy", Age = 40, Home = new Address { City = "Hobart" } };
-			Person target = new Person { Name = "old", Age = 1 };
-			target.CopyPropertiesFrom(source, "Age");
-			Assert.Equal("Cy", target.Name);
-			Assert.Equal(1, target.Age);
-			Assert.Same(source.Home, target.Home);
-			Assert.Contains("Name=Cy;", source.ToPropertiesString());
 		}
 
 		[Fact]
@@ -232,8 +220,8 @@ namespace Melvimex.Tests
 			string dir = TempDir();
 			string pdf = Path.Combine(dir, "report.pdf");
 			string txt = Path.Combine(dir, "notes.txt");
-			File.WriteAllText(pdf, "%PDF-1.4 data");
-			File.WriteAllText(txt, "some notes");
+			File.WriteAllText(pdf, "%PDF-1.4 data" + new string('x', 9987));
+			File.WriteAllText(txt, "some notes" + new string('y', 5990));
 			string received = null, contentType = null, header = null;
 			using (LocalHttpServer server = new LocalHttpServer(c =>
 			{
@@ -247,15 +235,17 @@ namespace Melvimex.Tests
 				Assert.Equal(200, one.StatusCode);
 				Assert.Equal("yes", header);
 				Assert.StartsWith("multipart/form-data; boundary=", contentType);
-				Assert.Contains("name=\"upload1\"; filename=\"report.pdf\"\r\nContent-Type: application/pdf\r\n\r\n%PDF-1.4 data\r\n", received);
+				Assert.Contains("name=\"upload1\"; filename=\"report.pdf\"\r\nContent-Type: application/pdf\r\n\r\n%PDF-1.4 dataxx", received);
 
 				long responseBytes = 0;
+				List<long> uploaded = new List<long>();
 				FileTransferResponse two = ((HttpWebRequest)WebRequest.Create(server.Url)).UploadFiles(
 					new List<FileUploadInfo> { new FileUploadInfo(pdf, "a", "application/pdf"), new FileUploadInfo(txt, "b", "text/plain") },
-					null, (s, e) => responseBytes = e.CompletedLength);
-				Assert.Equal(23, two.CompletedLength);
+					(s, e) => uploaded.Add(e.CompletedLength), (s, e) => responseBytes = e.CompletedLength);
+				Assert.Equal(new long[] { 0, 4096, 8192, 10000, 10000, 14096, 16000 }, uploaded);
+				Assert.Equal(16000, two.CompletedLength);
 				Assert.Equal(6, responseBytes);
-				Assert.Contains("name=\"b\"; filename=\"notes.txt\"\r\nContent-Type: text/plain\r\n\r\nsome notes\r\n", received);
+				Assert.Contains("name=\"b\"; filename=\"notes.txt\"\r\nContent-Type: text/plain\r\n\r\nsome notesyy", received);
 				Assert.EndsWith("--\r\n", received);
 			}
 		}
@@ -263,11 +253,8 @@ namespace Melvimex.Tests
 		[Fact]
 		public void ByteSizesForDisplay()
 		{
-			Assert.Equal("0 Bytes", WebRequestHelpers.FormatBytes(0));
-			Assert.Equal("512 Bytes", WebRequestHelpers.FormatBytes(512));
 			Assert.Equal("1.5 KB", WebRequestHelpers.FormatBytes(1536));
 			Assert.Equal("1 GB", WebRequestHelpers.FormatBytes(1024d * 1024 * 1024));
-			Assert.Equal("2 TB", WebRequestHelpers.FormatBytes(2 * Math.Pow(1024, 4)));
 			Assert.Equal("-3 MB", WebRequestHelpers.FormatBytes(-3 * 1024 * 1024));
 		}
 

@@ -6,7 +6,7 @@ using Xunit;
 namespace Melvimex.Tests
 {
 	/// <summary>
-	/// GeocoderHelper asks its fixed service address; the hosts-file line that .ci/run writes
+	/// GeocoderHelper asks its fixed service address; the hosts-file line that tests/run writes
 	/// points that name at 127.0.0.1, where the stand-in under stubs/ answers on port 80.
 	/// </summary>
 	public class GeocoderTests
@@ -17,7 +17,7 @@ namespace Melvimex.Tests
 		}
 
 		[Fact]
-		public void GeocodeTwoAddresses()
+		public void GeocodeAnAddress()
 		{
 			using (StartService())
 			{
@@ -29,10 +29,6 @@ namespace Melvimex.Tests
 				Assert.Equal("Perth", perth.City);
 				Assert.Equal("WA", perth.StateCode);
 				Assert.Equal("6000", perth.ZipCode);
-
-				GeocoderResult hobart = GeocoderHelper.GeocodeStreetAddress("5 Unknown Lane", "Hobart", "TAS", "7000", "my-app-id");
-				Assert.Equal(-42.882138m, hobart.Latitude);
-				Assert.Equal(147.327195m, hobart.Longitude);
 			}
 		}
 

@@ -11,7 +11,7 @@ namespace Melvimex.Tests
 	public class GlobalisationTests
 	{
 		/// <summary>
-		/// A second mapping of the StreetType table with no update check, as LinqHelper's
+		/// A second mapping of the RegionInfo table with no update check, as LinqHelper's
 		/// attach-as-modified update needs, and one column its updates leave out.
 		/// </summary>
 		[Table(Name = "dbo.RegionInfo")]
@@ -61,6 +61,7 @@ namespace Melvimex.Tests
 				NewDatabase();
 				Assert.Equal(new[] { "Australia", "New Zealand" }, GlobalisationHelper.GetCountryList().Select(c => c.CountryName));
 				Assert.Equal(64, GlobalisationHelper.GetCountryByCode("NZ").DiallingCode);
+				Assert.Equal("New Zealand", GlobalisationHelper.GetCountryByCode("nz").CountryName);
 				Assert.Null(GlobalisationHelper.GetCountryByCode("XX"));
 				Assert.Null(GlobalisationHelper.GetCountryByCode("ZZ"));
 			}

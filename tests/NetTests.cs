@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using Melvimex.Net;
@@ -19,9 +18,17 @@ namespace Melvimex.Tests
 		[Fact]
 		public void WhoisLookupsThroughTheServerList()
 		{
-			Whois.Initialize("whois-servers.txt", true);
 			using (StartWhoisServer())
 			{
+				// The default list beside the assembly names the .au registry's server, which the
+				// hosts-file line points at the stand-in.
+				Whois.Initialize();
+				WhoisResponse listed = Whois.WhoisLookup("melvimex.com.au");
+				Assert.Equal("whois.auda.org.au", listed.LookupUri);
+				Assert.Equal("Local Names Registrar", listed.Registrar);
+				Assert.Throws<FileNotFoundException>(() => Whois.Initialize("missing.txt", true));
+
+				Whois.Initialize("whois-servers.txt", true);
 				WhoisResponse taken = Whois.WhoisLookup("example.com");
 				Assert.True(taken.Successful);
 				Assert.True(taken.IsRegistered);
@@ -50,16 +57,6 @@ namespace Melvimex.Tests
 			Assert.Equal("127.0.0.1", down.LookupUri);
 			Assert.NotNull(down.ErrorMessage);
 			Assert.Throws<ArgumentException>(() => Whois.ServerTimeout = 0);
-		}
-
-		[Fact]
-		public void DefaultServerListLoads()
-		{
-			Whois.Initialize();
-			WhoisServers servers = (WhoisServers)typeof(Whois).GetField("serverList", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			Assert.Equal("whois.verisign-grs.com", servers.GetWhoisServer("com"));
-			Assert.Equal("whois.auda.org.au", servers.GetWhoisServer(".au"));
-			Assert.Throws<FileNotFoundException>(() => Whois.Initialize("missing.txt", true));
 		}
 
 		[Fact]

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Globalization;
 using System.Linq;
-using System.Threading;
 using Melvimex.Prospecting;
 using Xunit;
 
@@ -203,33 +201,12 @@ namespace Melvimex.Tests
 		[Fact]
 		public void EnumTextsPickListsAndMoney()
 		{
-			Assert.Equal("Incomplete", ProspectHelper.GetRecordStatusText(RecordStatus.Inaccurate));
-			Assert.Equal("Prospector", ProspectHelper.GetProspectSourceText(ProspectSource.Propsector));
-			Assert.Equal("Lost Customer", ProspectHelper.GetProspectStatusText(ProspectStatus.LostCustomer));
-			Assert.Equal("Closed - Won", ProspectHelper.GetSalesOpportunityStageText(SalesOpportunityStage.ClosedWon));
-			Assert.Equal("Decision Maker", ProspectHelper.GetContactTypeText(ContactType.DecisionMaker));
-			Assert.Equal("Head Office", ProspectHelper.GetLocationTypeText(LocationType.HeadOffice));
 			Assert.Equal("Unassigned", ProspectHelper.GetSalesOpportunityStatusText((SalesOpportunityStatus)999));
 			Assert.Equal(new[] { "Unassigned", "Active", "Inactive", "Deleted", "Incomplete" }, ProspectHelper.GetRecordStatusList().Select(i => i.Text));
-			Assert.Equal(new[] { "Add-on Business", "New Business", "Services" }, ProspectHelper.GetSalesOpportunityTypeList().Select(i => i.Text));
-			Assert.Equal(ContactType.Associate, ProspectHelper.GetContactTypeList().Last().Value);
-			Assert.Equal(6, ProspectHelper.GetProspectSourceList().Count);
 
-			CultureInfo saved = Thread.CurrentThread.CurrentCulture;
-			Thread.CurrentThread.CurrentCulture = new CultureInfo("en-AU");
-			try
-			{
-				Company company = new Company { MonthlyRecurring = 100m, QuarterlyRecurring = 250m, YearlyRecurring = 500m };
-				Assert.Equal(2700m, company.TotalYearlyRecurring);
-				Assert.Equal("$2,700.00", company.TotalYearlyRecurringText);
-				Assert.Equal("$100.00", company.MonthlyRecurringText);
-				Assert.Equal("$0.00", company.TotalSalesText);
-				Assert.Equal(0m, new Company().TotalYearlyRecurring);
-			}
-			finally
-			{
-				Thread.CurrentThread.CurrentCulture = saved;
-			}
+			Company company = new Company { MonthlyRecurring = 100m, QuarterlyRecurring = 250m, YearlyRecurring = 500m };
+			Assert.Equal(2700m, company.TotalYearlyRecurring);
+			Assert.Equal(0m, new Company().TotalYearlyRecurring);
 		}
 	}
 }

@@ -103,8 +103,13 @@ namespace Melvimex.Tests
 				Assert.Contains("<ul id=\"survey_VISIT_6\" class=\"survey-checklist\">", html);
 
 				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_5", "Fair", "survey$VISIT_6$0", "Shop", "survey$VISIT_6$2", "Parking", "survey$VISIT_7", "4");
+				// The page opens with a Markup question; the questions after it and Next still show.
 				Assert.Contains("How many times a year", html);
-				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_9", "many", "survey$VISIT_10", "31/02/2024x");
+				Assert.Contains("Rate the cafe", html);
+				Assert.Contains("survey$SurveyNext", html);
+				// A matrix row left blank posts without error.
+				Match food = Regex.Match(html, "name=\"([^\"]+)\" value=\"(VISIT_12_\\d+_2)\"");
+				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_10", "many", "survey$VISIT_11", "31/02/2024x", food.Groups[1].Value, food.Groups[2].Value);
 				Assert.Contains("Please enter a valid number", html);
 				Assert.Contains("Please enter a date using the format dd/MM/yyyy", html);
 
@@ -112,8 +117,8 @@ namespace Melvimex.Tests
 				Post(page, "survey$SurveyBack", "Previous");
 				Assert.True(Checked("Fair") && Checked("Shop") && Checked("Parking") && Checked("4"));
 				Assert.False(Checked("Cafe"));
-				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_5", "Good", "survey$VISIT_6$0", "Shop", "survey$VISIT_7", "4");
-				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_9", "12", "survey$VISIT_10", "01/02/2024", "survey$VISIT_11", "Lovely cafe");
+				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_5", "Good", "survey$VISIT_6$0", "Shop", "survey$VISIT_6$3", "Other", "survey$VISIT_6_Other", "Pumpkins", "survey$VISIT_7", "4");
+				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_10", "12", "survey$VISIT_11", "01/02/2024", "survey$VISIT_13", "Lovely cafe", food.Groups[1].Value, food.Groups[2].Value);
 				Assert.Contains("Thank you", html);
 
 				HttpWebResponse done = Post(page, "survey$SurveyNext", "Next");
@@ -131,11 +136,13 @@ namespace Melvimex.Tests
 			Assert.Equal("Tess", answers[2]);
 			Assert.Equal("Web", answers[3]);
 			Assert.Equal("Good", answers[5]);
-			Assert.Equal("Shop" + nl, answers[6]);
+			Assert.Equal("Shop" + nl + "Other" + nl, answers[6]);
+			Assert.Equal("Pumpkins", saved.ResponseAnswers.Single(a => a.QuestionID == 6).OtherValue);
 			Assert.Equal("4", answers[7]);
-			Assert.Equal("12", answers[9]);
-			Assert.Equal("01/02/2024", answers[10]);
-			Assert.Equal("Lovely cafe", answers[11]);
+			Assert.Equal("12", answers[10]);
+			Assert.Equal("01/02/2024", answers[11]);
+			Assert.Equal("Food:2" + nl, answers[12]);
+			Assert.Equal("Lovely cafe", answers[13]);
 
 			Get("Report.aspx?code=VISIT");
 			Assert.Contains("Number of Responses: 1", html);

@@ -373,9 +373,7 @@ namespace Melvimex.Survey.WebControls
                 switch (question.AnswerDisplayType)
                 {
                     case AnswerDisplayType.Markup:
-                        // This returns from the whole method, so no question after a Markup
-                        // question on the same page is rendered.
-                        return; // this is explicitly ignored
+                        continue; // this is explicitly ignored
 
                     case AnswerDisplayType.Instructions:
                     case AnswerDisplayType.ImageCaption:
@@ -1049,7 +1047,6 @@ namespace Melvimex.Survey.WebControls
                                 // item is ticked and the text is not empty.
                                 if (checkBoxList.Items[checkBoxList.Items.Count - 1].Selected && !string.IsNullOrEmpty(control.Text))
                                 {
-                                    answerValue.Append(OtherText + Environment.NewLine);
                                     answer.OtherValue = control.Text.Trim();
                                 }
                             }
@@ -1121,7 +1118,10 @@ namespace Melvimex.Survey.WebControls
                 // The controls are cleared before the event is raised, so a completed survey shows
                 // nothing unless a handler or the redirect in submit_Click takes over.
                 this.Controls.Clear();
-                survey.PerformResponseSaved(response);
+                if (!ReadOnly)
+                {
+                    survey.PerformResponseSaved(response);
+                }
 
                 SurveySettings.LogDebug("The survey is complete");
 

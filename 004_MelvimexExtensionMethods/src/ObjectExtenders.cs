@@ -16,9 +16,6 @@ namespace Melvimex.ExtensionMethods
 		/// </summary>
 		public static void CopyPropertiesFrom(this object target, object source, params string[] excluded)
 		{
-			if (target == null) throw new ArgumentNullException("target");
-			if (source == null) throw new ArgumentNullException("source");
-
 			foreach (PropertyInfo sourceProp in source.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
 			{
 				if (!sourceProp.CanRead || sourceProp.GetIndexParameters().Length > 0 || excluded.Contains(sourceProp.Name))
@@ -38,8 +35,6 @@ namespace Melvimex.ExtensionMethods
 		/// </summary>
 		public static string ToXml(this object source)
 		{
-			if (source == null) throw new ArgumentNullException("source");
-
 			XmlSerializer serializer = new XmlSerializer(source.GetType());
 			Encoding encoding = ExtensionMethodsSettings.DefaultEncoding;
 			using (MemoryStream stream = new MemoryStream())

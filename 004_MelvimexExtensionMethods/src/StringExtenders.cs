@@ -188,10 +188,11 @@ namespace Melvimex.ExtensionMethods
             var wordLower = word.ToLower();
             var prefixLower = prefix.ToLower();
 
-            if (!wordLower.StartsWith(prefixLower))
-                return word;
-
             var prefixIndex = wordLower.IndexOf(prefixLower);
+
+            // A name prefix such as Mc acts only at the start of the word; a mark such as - acts anywhere
+            if (prefixIndex < 0 || (prefixIndex > 0 && char.IsLetter(prefix[0])))
+                return word;
 
             if (prefixIndex + prefix.Length == word.Length)
                 return word;

@@ -297,46 +297,48 @@ namespace Melvimex.ExtensionMethods
                 uploadTick = DateTime.Now.Ticks;
 
                 foreach (FileUploadInfo file in files)
-                // Read the file to upload
-                using (FileStream input = File.Open(file.FileName, FileMode.Open, FileAccess.Read))
                 {
-                    filePath = file.FileName;
-                    WriteText(output, string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"; filename=\"{2}\"\r\nContent-Type: {3}\r\n\r\n", boundary, file.FileUploadControlName, Path.GetFileName(file.FileName), file.ContentType));
-
-                    // Fire the event for the first time
-                    if (progressHandler != null)
+                    // Read the file to upload
+                    using (FileStream input = File.Open(file.FileName, FileMode.Open, FileAccess.Read))
                     {
-                        progressHandler.RaiseEventOnUIThread(request, new FileProgressEventArgs(FileTransferType.Upload, request.RequestUri, request.RequestUri, filePath, totalBytes, 0, DateTime.Now.Ticks - transferStart, 0));
-                    }
+                        filePath = file.FileName;
+                        WriteText(output, string.Format("--{0}\r\nContent-Disposition: form-data; name=\"{1}\"; filename=\"{2}\"\r\nContent-Type: {3}\r\n\r\n", boundary, file.FileUploadControlName, Path.GetFileName(file.FileName), file.ContentType));
 
-                    // Initialize the read buffer for reading back the response stream contents
-                    byte[] buffer = new byte[bufferSize];
-                    int nBytesRead = 0;
-
-                    // Read the file data and stream it out to the output until done
-                    while ((nBytesRead = input.Read(buffer, 0, bufferSize)) > 0)
-                    {
-                        // Write the stream contents to the file
-                        output.Write(buffer, 0, nBytesRead);
-
-                        // Update the completed length
-                        completedLength += nBytesRead;
-
-                        // Fire progress event handler if specified
+                        // Fire the event for the first time
                         if (progressHandler != null)
                         {
-                            FileProgressEventArgs args = new FileProgressEventArgs(FileTransferType.Upload, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, DateTime.Now.Ticks - transferStart, DateTime.Now.Ticks - uploadTick);
-                            progressHandler.RaiseEventOnUIThread(request, args);
+                            progressHandler.RaiseEventOnUIThread(request, new FileProgressEventArgs(FileTransferType.Upload, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, DateTime.Now.Ticks - transferStart, 0));
+                        }
 
-                            // Check whether to cancel and return a cancelled result
-                            if (args.Cancel)
+                        // Initialize the read buffer for reading back the response stream contents
+                        byte[] buffer = new byte[bufferSize];
+                        int nBytesRead = 0;
+
+                        // Read the file data and stream it out to the output until done
+                        while ((nBytesRead = input.Read(buffer, 0, bufferSize)) > 0)
+                        {
+                            // Write the stream contents to the file
+                            output.Write(buffer, 0, nBytesRead);
+
+                            // Update the completed length
+                            completedLength += nBytesRead;
+
+                            // Fire progress event handler if specified
+                            if (progressHandler != null)
                             {
-                                request.Abort();
-                                return new FileTransferResponse(FileTransferType.Upload, 0, string.Empty, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, DateTime.Now.Ticks - transferStart, DateTime.Now.Ticks - uploadTick, true);
+                                FileProgressEventArgs args = new FileProgressEventArgs(FileTransferType.Upload, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, DateTime.Now.Ticks - transferStart, DateTime.Now.Ticks - uploadTick);
+                                progressHandler.RaiseEventOnUIThread(request, args);
+
+                                // Check whether to cancel and return a cancelled result
+                                if (args.Cancel)
+                                {
+                                    request.Abort();
+                                    return new FileTransferResponse(FileTransferType.Upload, 0, string.Empty, request.RequestUri, request.RequestUri, filePath, totalBytes, completedLength, DateTime.Now.Ticks - transferStart, DateTime.Now.Ticks - uploadTick, true);
+                                }
                             }
                         }
+                        WriteText(output, "\r\n");
                     }
-                    WriteText(output, "\r\n");
                 }
                 WriteText(output, "--" + boundary + "--\r\n");
             }

@@ -293,7 +293,7 @@ namespace Melvimex.Net
                 inParams["ContainerName"] = domain;
 
                 inParams["OwnerName"] = srvHost;
-                inParams["DomainName"] = srvData;
+                inParams["SRVDomainName"] = srvData;
                 inParams["TTL"] = "3600";
 
                 ManagementBaseObject outparams = s.InvokeMethod("CreateInstanceFromPropertyData", inParams, null);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data.Common;
 using System.IO;
@@ -38,11 +39,14 @@ namespace SurveySite
 			Question(survey, ++index, AnswerDisplayType.DropDownList, "How did you hear of us?", true, "Friend", "Web", "Radio");
 			Question(survey, ++index, AnswerDisplayType.PageBreak, "", false);
 			Question(survey, ++index, AnswerDisplayType.RadioButtons, "How was your visit?", true, "Good", "Fair", "Poor");
-			Question(survey, ++index, AnswerDisplayType.Checkboxes, "What did you use?", false, "Shop", "Cafe", "Parking");
+			Question(new Question { SurveyID = survey.ID, DisplayIndex = ++index, AnswerDisplayType = AnswerDisplayType.Checkboxes, QuestionText = "What did you use?", AllowOtherResponse = true }, "Shop", "Cafe", "Parking");
 			Question(survey, ++index, AnswerDisplayType.Scale, "Rate the staff", false, "1", "2", "3", "4", "5");
 			Question(survey, ++index, AnswerDisplayType.PageBreak, "", false);
+			Question(survey, ++index, AnswerDisplayType.Markup, "<p>About your visits</p>", false);
 			Question(survey, ++index, AnswerDisplayType.Numeric, "How many times a year do you visit?", false);
 			Question(survey, ++index, AnswerDisplayType.DatePicker, "Date of your last visit", false);
+			MatrixScaleData scale = new MatrixScaleData { Columns = new List<ScaleColumn> { new ScaleColumn { Value = 1, Label = "Poor" }, new ScaleColumn { Value = 2, Label = "Good" } } };
+			Question(new Question { SurveyID = survey.ID, DisplayIndex = ++index, AnswerDisplayType = AnswerDisplayType.MatrixScale, QuestionText = "Rate the cafe", QuestionDataXml = scale.ToXml() }, "Food", "Prices");
 			Question(survey, ++index, AnswerDisplayType.TextArea, "Anything else?", false);
 			Question(survey, ++index, AnswerDisplayType.EndMessage, "Thank you", false);
 			// A completed response is mailed to whoever listens for mail on 127.0.0.1:2525.
@@ -54,7 +58,12 @@ namespace SurveySite
 
 		private static void Question(Survey survey, int index, AnswerDisplayType type, string text, bool required, params string[] choices)
 		{
-			Question q = SurveyHelpers.Admin.InsertQuestion(new Question { SurveyID = survey.ID, DisplayIndex = index, AnswerDisplayType = type, QuestionText = text, IsRequired = required }).Data;
+			Question(new Question { SurveyID = survey.ID, DisplayIndex = index, AnswerDisplayType = type, QuestionText = text, IsRequired = required }, choices);
+		}
+
+		private static void Question(Question question, params string[] choices)
+		{
+			Question q = SurveyHelpers.Admin.InsertQuestion(question).Data;
 			int i = 0;
 			foreach (string choice in choices)
 				SurveyHelpers.Admin.InsertAnswer(new QuestionAnswer { QuestionID = q.ID, DisplayIndex = i++, AnswerValue = choice, DataType = AnswerDataType.None });

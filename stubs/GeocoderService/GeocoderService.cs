@@ -1,9 +1,9 @@
 // Stand-in for the geocoding web service that GeocoderHelper asks
 // (http://where.yahooapis.com/geocode?q=...&appid=...), which cannot be reached here. It answers
-// on 127.0.0.1 from its own small list of places (places.txt): the place whose street, city,
-// state or postcode appear in the query, most of them first, in the ResultSet XML the helper
-// reads; an empty ResultSet when nothing matches. A hosts-file line points the service's host
-// name at 127.0.0.1.
+// on 127.0.0.1 from its own small list of places (places.txt): the first place whose every
+// non-empty field (street, city, state, postcode) appears in the query, as the latitude and
+// longitude the helper reads in a ResultSet; an empty ResultSet when none does. A hosts-file
+// line points the service's host name at 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -80,27 +80,20 @@ namespace GeocoderService
 		}
 
 		/// <summary>
-		/// The place with the most of its fields in the query; a street counts most.
+		/// The first place whose every non-empty field (street, city, state, postcode) is in the query.
 		/// </summary>
 		private string[] Find(string query)
 		{
 			string q = " " + query.ToLowerInvariant() + " ";
-			Func<string, bool> found = f => f.Length > 0 && q.Contains(" " + f.ToLowerInvariant() + " ");
-			return places
-				.Select(p => new { Place = p, Score = (found(p[0]) ? 4 : 0) + (found(p[1]) ? 1 : 0) + (found(p[2]) ? 1 : 0) + (found(p[3]) ? 1 : 0) })
-				.Where(m => m.Score > 0)
-				.OrderByDescending(m => m.Score)
-				.Select(m => m.Place)
-				.FirstOrDefault();
+			return places.FirstOrDefault(p => p.Take(4).All(f => f.Length == 0 || q.Contains(" " + f.ToLowerInvariant() + " ")));
 		}
 
 		private static string ResultSet(string[] place)
 		{
-			StringBuilder sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<ResultSet version=\"1.0\"><Error>0</Error><Found>" + (place == null ? 0 : 1) + "</Found>");
+			StringBuilder sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<ResultSet>");
 			if (place != null)
 			{
-				sb.AppendFormat("<Result><latitude>{4}</latitude><longitude>{5}</longitude><street>{0}</street><city>{1}</city><state>{2}</state><postal>{3}</postal></Result>",
-					place.Select(f => SecurityElement.Escape(f)).ToArray());
+				sb.AppendFormat("<Result><latitude>{0}</latitude><longitude>{1}</longitude></Result>", SecurityElement.Escape(place[4]), SecurityElement.Escape(place[5]));
 			}
 			return sb.Append("</ResultSet>").ToString();
 		}

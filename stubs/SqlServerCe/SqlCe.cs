@@ -142,6 +142,8 @@ namespace System.Data.SqlServerCe
 			// An identity key becomes SQLite's own auto-increment key.
 			sql = Regex.Replace(sql, @"\b(BIG)?INT\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
 			sql = Regex.Replace(sql, @"\(\s*MAX\s*\)", "", RegexOptions.IgnoreCase);
+			// Text columns compare and sort ignoring case, as under SQL Server's default collation.
+			sql = Regex.Replace(sql, @"CREATE\s+TABLE[^;]*", m => Regex.Replace(m.Value, @"\b(N?VARCHAR|N?CHAR|N?TEXT)\b(\s*\(\s*\d+\s*\))?", "$0 COLLATE NOCASE", RegexOptions.IgnoreCase), RegexOptions.IgnoreCase);
 			// A rowversion column gets a new value on every insert and update, from a trigger.
 			sql = Regex.Replace(sql, @"CREATE\s+TABLE\s+\[?(\w+)\]?\s*\(([^;]*?)\[(\w+)\]\s+(ROWVERSION|TIMESTAMP)\b([^;]*?)\)\s*;", m =>
 				string.Format("CREATE TABLE [{0}] ({1}[{2}] BLOB DEFAULT (randomblob(8)){3});\nCREATE TRIGGER [{0}_{2}] AFTER UPDATE ON [{0}] BEGIN UPDATE [{0}] SET [{2}] = randomblob(8) WHERE rowid = NEW.rowid; END;",

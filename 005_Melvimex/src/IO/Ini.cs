@@ -6,7 +6,7 @@ namespace Melvimex.IO
 	using System.Linq;
 
 	/// <summary>
-	/// Reads an ini file: [Section] lines, then name=value lines; lines starting with ; or # are
+	/// Reads an ini file: [Section] lines, then name=value lines; lines starting with ; are
 	/// comments. Section and entry names are matched ignoring case.
 	/// </summary>
 	public class Ini
@@ -20,7 +20,7 @@ namespace Melvimex.IO
 			foreach (string rawLine in File.ReadAllLines(fileName))
 			{
 				string line = rawLine.Trim();
-				if (line.Length == 0 || line.StartsWith(";") || line.StartsWith("#"))
+				if (line.Length == 0 || line.StartsWith(";"))
 					continue;
 
 				if (line.StartsWith("[") && line.EndsWith("]"))

@@ -14,8 +14,6 @@ namespace Melvimex.Utils
 		/// </summary>
 		public static string GenerateAlphaNumericCode(int length)
 		{
-			if (length < 1) throw new ArgumentOutOfRangeException("length");
-
 			byte[] bytes = new byte[length];
 			using (RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider())
 			{
