@@ -148,6 +148,7 @@ namespace Melvimex.Tests
 			Assert.Contains("Number of Responses: 1", html);
 			Assert.Matches("survey-report-label\">Good</div><div class=\"survey-report-bar-area\"><div class=\"survey-report-bar\" style=\"width: 100%;\"><div class=\"survey-report-percentage\">100%</div>", html);
 			Assert.Matches("survey-report-label\">Poor</div><div class=\"survey-report-bar-area\"><div class=\"survey-report-bar\" style=\"width: 0%;\"><div class=\"survey-report-percentage\">0%", html);
+			Assert.Contains("survey-report-label\">Food</div><div class=\"survey-report-bar-area\"><div class=\"survey-report-bar\" style=\"width: 100%;\"><div class=\"survey-report-percentage\">100%</div>", html);
 		}
 	}
 }

@@ -46,7 +46,7 @@ namespace SurveySite
 			Question(survey, ++index, AnswerDisplayType.Numeric, "How many times a year do you visit?", false);
 			Question(survey, ++index, AnswerDisplayType.DatePicker, "Date of your last visit", false);
 			MatrixScaleData scale = new MatrixScaleData { Columns = new List<ScaleColumn> { new ScaleColumn { Value = 1, Label = "Poor" }, new ScaleColumn { Value = 2, Label = "Good" } } };
-			Question(new Question { SurveyID = survey.ID, DisplayIndex = ++index, AnswerDisplayType = AnswerDisplayType.MatrixScale, QuestionText = "Rate the cafe", QuestionDataXml = scale.ToXml() }, "Food", "Prices");
+			Question(new Question { SurveyID = survey.ID, DisplayIndex = ++index, AnswerDisplayType = AnswerDisplayType.MatrixScale, QuestionText = "Rate the cafe", MaxScore = 2, QuestionDataXml = scale.ToXml() }, "Food", "Prices");
 			Question(survey, ++index, AnswerDisplayType.TextArea, "Anything else?", false);
 			Question(survey, ++index, AnswerDisplayType.EndMessage, "Thank you", false);
 			// A completed response is mailed to whoever listens for mail on 127.0.0.1:2525.
