@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Xml;
@@ -19,6 +20,14 @@ namespace Melvimex.Tests
 			[Description("Bright red")] Red,
 			Blue,
 			[Description("Apple green")] Green,
+		}
+
+		[Flags]
+		public enum Days : byte
+		{
+			None = 0,
+			Monday = 1,
+			Tuesday = 2,
 		}
 
 		[Serializable]
@@ -88,10 +97,18 @@ namespace Melvimex.Tests
 		{
 			using (MemoryStream ms = new MemoryStream())
 			{
-				new BinaryFormatter().Serialize(ms, new Person { Name = "Bo", Age = 4 });
+				new BinaryFormatter().Serialize(ms, new Person { Name = "Bo", Age = 4, Home = new Address { City = "Perth" }, Tags = new List<string> { "kid" } });
 				Person back = Convert.ToBase64String(ms.ToArray()).ToObjectFromBase64<Person>();
 				Assert.Equal("Bo", back.Name);
 				Assert.Equal(4, back.Age);
+				Assert.Equal("Perth", back.Home.City);
+				Assert.Equal(new[] { "kid" }, back.Tags);
+			}
+			// Data of a type that the asked-for type does not hold is refused.
+			using (MemoryStream ms = new MemoryStream())
+			{
+				new BinaryFormatter().Serialize(ms, new Version(1, 2));
+				Assert.Throws<SerializationException>(() => Convert.ToBase64String(ms.ToArray()).ToObjectFromBase64(typeof(Person)));
 			}
 		}
 
@@ -142,6 +159,7 @@ namespace Melvimex.Tests
 			Assert.Equal(Colour.Green, list.FindDescription("Apple green"));
 			Assert.Equal(Colour.Blue, list.FindValue("Blue"));
 			Assert.Equal(2, list[0].ValueInt);
+			Assert.Equal(new[] { "Monday", "Tuesday" }, new EnumList<Days>(false).Select(i => i.Text));
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data.Linq;
 using System.Data.Linq.Mapping;
 using System.Linq;
@@ -135,12 +136,19 @@ namespace Melvimex.Tests
 			Assert.True(tas.RegionID > 0);
 
 			RegionRow updated = helper.Update(new RegionRow { RegionID = tas.RegionID, CountryCode = "AU", RegionName = "Tasmania (state)", RegionCode = "CHANGED" });
-			Assert.Null(updated.RegionCode);
+			Assert.Equal("TAS", updated.RegionCode);
 			Assert.Equal("Tasmania (state)", helper.Select<RegionInfo>(tas.RegionID.ToString()).RegionName);
+			Assert.Equal("TAS", helper.Select<RegionInfo>(tas.RegionID.ToString()).RegionCode);
 
 			helper.Delete(new RegionRow { RegionID = tas.RegionID });
 			Assert.Null(helper.Select<RegionInfo>(tas.RegionID.ToString()));
 			Assert.Equal(3, helper.Select<RegionInfo>().Count);
+
+			// With no connection string given, the data context's own default is used.
+			ApplicationSettingsBase settings = (ApplicationSettingsBase)typeof(GlobalisationHelper).Assembly
+				.GetType("Melvimex.Globalisation.Properties.Settings").GetProperty("Default").GetValue(null, null);
+			settings["GlobalisationDBConnectionString"] = connectionString;
+			Assert.Equal(3, new LinqHelper<DatabaseDataContext>().Select<StreetType>().Count);
 		}
 	}
 }

@@ -132,7 +132,7 @@ namespace Melvimex.Tests
 			company.Contacts = new List<CompanyContact> { second };
 			Assert.Null(company.PrimaryContact);
 			company.PrimaryContact = new CompanyContact { FirstName = "Ann", LastName = "Ng", EmailAddress = "ann@example.org" };
-			company.PrimaryContact = new CompanyContact { FirstName = "Ann", LastName = "Ng", EmailAddress = "ann@echo.example" };
+			company.PrimaryContact = new CompanyContact { FirstName = "Ann", LastName = "Ng", EmailAddress = "ann@echo.example", WebsiteUrl = "<www.echo.example>" };
 			company.PrimaryLocation = new CompanyLocation { StreetNumber = "1", StreetName = "Main", StreetType = "Street", Suburb = "Carlton", PostalCode = "3053", CountryCode = "AU" };
 			company.SetPhoneNumber(new PhoneNumber { CountryCode = "61", AreaCode = "03", Number = "96541234" });
 			company.SetFaxNumber(new PhoneNumber { CountryCode = "61", AreaCode = "03", Number = "96540000" });
@@ -144,6 +144,7 @@ namespace Melvimex.Tests
 			Company loaded = ProspectHelper.GetCompany(company.ID);
 			Assert.Equal(new[] { "Ann Ng", "Sam Lee" }, loaded.Contacts.Select(c => c.FirstLastName));
 			Assert.Equal("ann@echo.example", loaded.PrimaryContact.EmailAddress);
+			Assert.EndsWith("Email: ann@echo.example<br />Website: &lt;www.echo.example&gt;", loaded.PrimaryContact.ToString());
 			Assert.Equal(second.Id, loaded.GetContact(second.Id).Id);
 			Assert.Null(loaded.GetContact(Guid.NewGuid()));
 			Assert.Equal("Carlton", loaded.PrimaryLocation.Suburb);

@@ -76,6 +76,12 @@ namespace Melvimex.Tests
 			Assert.Equal("Shop feedback 2024", SurveyHelpers.Admin.UpdateSurvey(feedback).Data.Title);
 			Assert.Equal("Shop feedback 2024", SurveyHelpers.Admin.SelectSingleSurvey("FEEDBACK").Data.Title);
 			Assert.True(SurveyHelpers.Admin.UpdateSurvey(new Survey { SurveyCode = "NONE" }).HadErrors);
+			// Another website's survey under the same code is changed and deleted on its own.
+			Survey blog = NewSurvey("FEEDBACK", "blog.example", "Blog feedback");
+			blog.Title = "Blog feedback 2024";
+			Assert.Equal("Blog feedback 2024", SurveyHelpers.Admin.UpdateSurvey(blog).Data.Title);
+			Assert.False(SurveyHelpers.Admin.DeleteSurvey(blog).HadErrors);
+			Assert.Equal("Shop feedback 2024", SurveyHelpers.Admin.SelectSingleSurvey("FEEDBACK").Data.Title);
 
 			Question q = AddQuestion(feedback, 1, AnswerDisplayType.RadioButtons, "How was it?", "Good", "Bad");
 			q.QuestionText = "How was your visit?";

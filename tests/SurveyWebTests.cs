@@ -99,7 +99,7 @@ namespace Melvimex.Tests
 				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_2", "", "survey$VISIT_3", " ");
 				Assert.Contains("id=\"survey_VISIT_2_RF\" class=\"survey-validator\" style=\"color:Red;\">Required", html);
 				Assert.Contains("survey_VISIT_3_RF", html);
-				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_2", "Tess", "survey$VISIT_3", "Web");
+				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_2", "Tess <3", "survey$VISIT_3", "Web");
 				Assert.Contains("<ul id=\"survey_VISIT_6\" class=\"survey-checklist\">", html);
 
 				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_5", "Fair", "survey$VISIT_6$0", "Shop", "survey$VISIT_6$2", "Parking", "survey$VISIT_7", "4");
@@ -118,7 +118,7 @@ namespace Melvimex.Tests
 				Assert.True(Checked("Fair") && Checked("Shop") && Checked("Parking") && Checked("4"));
 				Assert.False(Checked("Cafe"));
 				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_5", "Good", "survey$VISIT_6$0", "Shop", "survey$VISIT_6$3", "Other", "survey$VISIT_6_Other", "Pumpkins", "survey$VISIT_7", "4");
-				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_10", "12", "survey$VISIT_11", "01/02/2024", "survey$VISIT_13", "Lovely cafe", food.Groups[1].Value, food.Groups[2].Value);
+				Post(page, "survey$SurveyNext", "Next", "survey$VISIT_10", "12", "survey$VISIT_11", "01/02/2024", "survey$VISIT_13", "Lovely cafe", "survey$VISIT_14", " ", food.Groups[1].Value, food.Groups[2].Value);
 				Assert.Contains("Thank you", html);
 
 				HttpWebResponse done = Post(page, "survey$SurveyNext", "Next");
@@ -133,7 +133,7 @@ namespace Melvimex.Tests
 			Assert.NotNull(saved.DateCompleted);
 			Dictionary<long, string> answers = saved.ResponseAnswers.ToDictionary(a => a.QuestionID, a => a.AnswerValue);
 			string nl = Environment.NewLine;
-			Assert.Equal("Tess", answers[2]);
+			Assert.Equal("Tess <3", answers[2]);
 			Assert.Equal("Web", answers[3]);
 			Assert.Equal("Good", answers[5]);
 			Assert.Equal("Shop" + nl + "Other" + nl, answers[6]);
@@ -143,9 +143,12 @@ namespace Melvimex.Tests
 			Assert.Equal("01/02/2024", answers[11]);
 			Assert.Equal("Food:2" + nl, answers[12]);
 			Assert.Equal("Lovely cafe", answers[13]);
+			// The optional drop-down left on its placeholder stores no answer text.
+			Assert.Equal("", answers[14]);
 
 			Get("Report.aspx?code=VISIT");
 			Assert.Contains("Number of Responses: 1", html);
+			Assert.Contains("survey-report-label\">Tess &lt;3</div>", html);
 			Assert.Matches("survey-report-label\">Good</div><div class=\"survey-report-bar-area\"><div class=\"survey-report-bar\" style=\"width: 100%;\"><div class=\"survey-report-percentage\">100%</div>", html);
 			Assert.Matches("survey-report-label\">Poor</div><div class=\"survey-report-bar-area\"><div class=\"survey-report-bar\" style=\"width: 0%;\"><div class=\"survey-report-percentage\">0%", html);
 			Assert.Contains("survey-report-label\">Food</div><div class=\"survey-report-bar-area\"><div class=\"survey-report-bar\" style=\"width: 100%;\"><div class=\"survey-report-percentage\">100%</div>", html);

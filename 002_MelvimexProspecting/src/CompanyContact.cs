@@ -1,6 +1,7 @@
 namespace Melvimex.Prospecting
 {
 	using System;
+	using System.Net;
 
 	/// <summary>
 	/// Contact information
@@ -288,11 +289,12 @@ namespace Melvimex.Prospecting
 		public override string ToString()
 		{
 			// The output is HTML: the name is wrapped in strong tags and the lines are joined with
-			// "<br />". Field values are inserted as they are, so a caller rendering this inside a
-			// page gets whatever markup the values contain. Null phone numbers and fields format
-			// as empty text.
+			// "<br />". Field values are HTML-encoded, so markup they contain shows as text. Null
+			// phone numbers and fields format as empty text.
 			return string.Format("<strong>{0}, {1}</strong>{2}Phone: {3}{2}Fax: {4}{2}Mobile: {5}{2}Email: {6}{2}Website: {7}",
-				this.LastName, this.FirstName, "<br />", this.PhoneNumber, this.FaxNumber, this.MobileNumber, this.EmailAddress, this.WebsiteUrl);
+				WebUtility.HtmlEncode(this.LastName), WebUtility.HtmlEncode(this.FirstName), "<br />",
+				WebUtility.HtmlEncode(Convert.ToString(this.PhoneNumber)), WebUtility.HtmlEncode(Convert.ToString(this.FaxNumber)),
+				WebUtility.HtmlEncode(Convert.ToString(this.MobileNumber)), WebUtility.HtmlEncode(this.EmailAddress), WebUtility.HtmlEncode(this.WebsiteUrl));
 		}
 	}
 }

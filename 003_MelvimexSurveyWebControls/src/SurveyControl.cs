@@ -990,7 +990,8 @@ namespace Melvimex.Survey.WebControls
                         var list = FindControlRecursive(this, GetControlID(survey.SurveyCode, question)) as ListControl;
                         if (list != null && list.SelectedItem != null)
                         {
-                            answer.AnswerValue = list.SelectedItem.Text;
+                            // The drop-down's placeholder item (value " ") stores no answer text.
+                            answer.AnswerValue = list.SelectedValue == " " ? string.Empty : list.SelectedItem.Text;
 
                             if (question.AllowOtherResponse)
                             {

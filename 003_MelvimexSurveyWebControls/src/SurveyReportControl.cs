@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using Melvimex.ExtensionMethods;
@@ -57,6 +58,8 @@ namespace Melvimex.Survey.WebControls
 
         protected override void OnLoad(System.EventArgs e)
         {
+            base.OnLoad(e);
+
             // don't render if hidden
             if (!Visible) return;
 
@@ -105,7 +108,7 @@ namespace Melvimex.Survey.WebControls
                     divAnswer.Controls.Add(divBarArea);
 
                     var divBar = (HtmlGenericControl)CreateDiv(null, "survey-report-bar");
-                    divBar.Attributes.Add("style", "width: " + (answer.Percentage * 100) + "%;");
+                    divBar.Attributes.Add("style", "width: " + (answer.Percentage * 100).ToString(CultureInfo.InvariantCulture) + "%;");
                     divBarArea.Controls.Add(divBar);
 
                     // percentages
@@ -131,7 +134,7 @@ namespace Melvimex.Survey.WebControls
         {
             var ctrl = new HtmlGenericControl(tag);
             if (!string.IsNullOrEmpty(className)) ctrl.Attributes.Add("class", className);
-            ctrl.InnerHtml = value;
+            ctrl.InnerText = value;
             return ctrl;
         }
 

@@ -126,8 +126,11 @@ namespace Melvimex.ExtensionMethods
             // plaintext is never longer than ciphertext.
             byte[] plainTextBytes = new byte[cipherTextBytes.Length];
 
-            // Start decrypting.
-            int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+            // Start decrypting; a read may return part of the data, so read until the end.
+            int decryptedByteCount = 0;
+            int read;
+            while ((read = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                decryptedByteCount += read;
 
             // Close both streams.
             memoryStream.Close();

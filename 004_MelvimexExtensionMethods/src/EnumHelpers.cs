@@ -28,6 +28,7 @@ namespace Melvimex.ExtensionMethods
     /// Enum list item class.
     /// </summary>
     /// <typeparam name="T">The underlying enum type.</typeparam>
+    [Serializable]
     public class EnumListItem<T> where T : struct
     {
         private T value;
@@ -56,7 +57,7 @@ namespace Melvimex.ExtensionMethods
         /// </summary>
         public int ValueInt
         {
-            get { return (int)(object)this.Value; }
+            get { return Convert.ToInt32(this.Value); }
         }
 
         /// <summary>

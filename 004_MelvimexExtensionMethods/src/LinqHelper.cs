@@ -15,8 +15,8 @@ namespace Melvimex.ExtensionMethods
     public class LinqHelper<TDataContext> where TDataContext : DataContext
     {
         /// <summary>
-        /// Must be set before any data method is called; it is read only when a new context is
-        /// built, so a change affects later calls only.
+        /// When it is not set, the data context's parameterless constructor gives the connection;
+        /// it is read only when a new context is built, so a change affects later calls only.
         /// </summary>
         private string connectionString;
         public string ConnectionString { set { connectionString = value; } }
@@ -36,8 +36,8 @@ namespace Melvimex.ExtensionMethods
             }
             else
             {
-                // return empty Data Context
-                return default(TDataContext);
+                // the data context's own default connection
+                return (TDataContext)Activator.CreateInstance(typeof(TDataContext));
             }            
         }
         #region Select Methods
@@ -50,20 +50,22 @@ namespace Melvimex.ExtensionMethods
         /// <returns>Entity DataContext Object for the TTable passed in</returns>
         public TTable Select<TTable>(string id) where TTable : class
         {
-            var context = GetDbContext();
-            var table = context.GetTable<TTable>();
-            var mapping = table.Context.Mapping;
-            var dataMembers = mapping.GetMetaType(typeof(TTable)).DataMembers;
-            // Single throws InvalidOperationException when the entity maps no primary key or more
-            // than one key member.
-            string pk = dataMembers.Single(m => m.IsPrimaryKey).Name;
+            using (var context = GetDbContext())
+            {
+                var table = context.GetTable<TTable>();
+                var mapping = table.Context.Mapping;
+                var dataMembers = mapping.GetMetaType(typeof(TTable)).DataMembers;
+                // Single throws InvalidOperationException when the entity maps no primary key or more
+                // than one key member.
+                string pk = dataMembers.Single(m => m.IsPrimaryKey).Name;
 
-            // The filter runs in memory after AsEnumerable, over every row of the table. Keys are
-            // compared as text: an int key 1 matches id "1". SingleOrDefault returns null when
-            // nothing matches.
-            return (from t in table.AsEnumerable()
-                    where t.GetType().GetProperty(pk).GetValue(t, null).ToString() == id.ToString()
-                    select t).SingleOrDefault();
+                // The filter runs in memory after AsEnumerable, over every row of the table. Keys are
+                // compared as text: an int key 1 matches id "1". SingleOrDefault returns null when
+                // nothing matches.
+                return (from t in table.AsEnumerable()
+                        where t.GetType().GetProperty(pk).GetValue(t, null).ToString() == id.ToString()
+                        select t).SingleOrDefault();
+            }
         }
 
         /// <summary>
@@ -155,11 +157,13 @@ namespace Melvimex.ExtensionMethods
         /// <returns>The inserted item returned for any recently updated records (like primary keys or for returning by ref)</returns>
         public TTable Insert<TTable>(TTable item) where TTable : class
         {
-            var context = GetDbContext();
-            Table<TTable> table = context.GetTable<TTable>();
+            using (var context = GetDbContext())
+            {
+                Table<TTable> table = context.GetTable<TTable>();
 
-            table.InsertOnSubmit(item);
-            context.SubmitChanges();
+                table.InsertOnSubmit(item);
+                context.SubmitChanges();
+            }
 
             // The same instance is returned so that values written back to it on submit, such as
             // generated keys, reach the caller.
@@ -184,8 +188,9 @@ namespace Melvimex.ExtensionMethods
             // Check for any properties that should be ignored
             LinqUpdateIgnoreAttribute attr = item.GetType().GetCustomAttributes(true).Where(o => o is LinqUpdateIgnoreAttribute).FirstOrDefault() as LinqUpdateIgnoreAttribute;
             // Names are matched against property names with case-sensitive string equality.
-            // Ignored properties keep whatever value the new instance's constructor gives them.
+            // Ignored properties take their stored values, so the update leaves them as they are.
             string[] propertiesToIgnore = attr == null ? null : attr.IgnoreProperties;
+            TTable stored = propertiesToIgnore == null ? null : Select<TTable>(properties[GetPrimaryKeyName<TTable>()].GetValue(item).ToString());
 
             foreach (PropertyDescriptor property in properties)
             {
@@ -198,17 +203,23 @@ namespace Melvimex.ExtensionMethods
                         var itemValue = property.GetValue(item);
                         property.SetValue(updatedItem, itemValue);
                     }
+                    else
+                    {
+                        property.SetValue(updatedItem, property.GetValue(stored));
+                    }
                 }
             }
 
             // update the item with the new values
-            var context = GetDbContext();
-            Table<TTable> table = context.GetTable<TTable>();
-            // Attaching as modified without original values requires the entity to declare a
-            // version member, or to have no update check on its members. Otherwise Attach throws.
-            table.Attach((TTable)updatedItem, true);
+            using (var context = GetDbContext())
+            {
+                Table<TTable> table = context.GetTable<TTable>();
+                // Attaching as modified without original values requires the entity to declare a
+                // version member, or to have no update check on its members. Otherwise Attach throws.
+                table.Attach((TTable)updatedItem, true);
 
-            context.SubmitChanges();
+                context.SubmitChanges();
+            }
 
             TTable returnVal = (TTable)updatedItem;
             return returnVal;

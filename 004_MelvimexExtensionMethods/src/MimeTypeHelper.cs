@@ -105,6 +105,8 @@ namespace Melvimex.ExtensionMethods
 
             if (registryKey != null && registryKey.GetValue("Content Type") != null)
                 mimeType = registryKey.GetValue("Content Type").ToString();
+            if (registryKey != null)
+                registryKey.Close();
 
             return mimeType;
         }

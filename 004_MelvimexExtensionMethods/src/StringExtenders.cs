@@ -4,6 +4,8 @@ using System.Collections.Specialized;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.Cryptography;
 using System.Text;
@@ -352,8 +354,8 @@ namespace Melvimex.ExtensionMethods
 			str = str.Replace("&gt;", ">");
 			str = str.Replace("&lt;", "<");
 			str = str.Replace("&quot;", "\"");
-			str = str.Replace("&amp;", "&");
 			str = str.Replace("&apos;", "'");
+			str = str.Replace("&amp;", "&");
 			return str;
 		}
 
@@ -452,7 +454,9 @@ namespace Melvimex.ExtensionMethods
 		}
 
 		/// <summary>
-		/// Deserializes the binary-serialized object from the string using the specified type.
+		/// Deserializes the binary-serialized object from the string using the specified type. Only
+		/// the type and the types its fields hold are read; data naming any other type throws a
+		/// SerializationException.
 		/// </summary>
 		public static object ToObjectFromBase64(this string str, Type sourceType)
 		{
@@ -466,7 +470,44 @@ namespace Melvimex.ExtensionMethods
 			using (MemoryStream ms = new MemoryStream(memoryData))
 			{
 				BinaryFormatter b = new BinaryFormatter();
+				b.Binder = new SourceTypeBinder(sourceType);
 				return b.Deserialize(ms);
+			}
+		}
+
+		/// <summary>
+		/// Binds the types named in binary-serialized data to the source type and the types held by
+		/// its fields, and refuses every other type.
+		/// </summary>
+		private sealed class SourceTypeBinder : SerializationBinder
+		{
+			private readonly HashSet<Type> types = new HashSet<Type>();
+
+			public SourceTypeBinder(Type sourceType)
+			{
+				Add(sourceType);
+			}
+
+			private void Add(Type type)
+			{
+				if (type == null || !types.Add(type))
+					return;
+				Add(type.GetElementType());
+				if (type.IsGenericType)
+					foreach (Type argument in type.GetGenericArguments())
+						Add(argument);
+				for (Type t = type; t != null; t = t.BaseType)
+					foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						Add(field.FieldType);
+			}
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				string assembly = new AssemblyName(assemblyName).Name;
+				Type type = types.FirstOrDefault(t => t.FullName == typeName && t.Assembly.GetName().Name == assembly);
+				if (type == null)
+					throw new SerializationException("The data holds the type " + typeName + ", which is not the expected type");
+				return type;
 			}
 		}
 

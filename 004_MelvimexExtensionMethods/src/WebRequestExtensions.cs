@@ -149,6 +149,7 @@ namespace Melvimex.ExtensionMethods
                 FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(request.RequestUri);
                 ftpRequest.Method = "SIZE";
                 ftpRequest.Credentials = credentials;
+                ftpRequest.Proxy = proxy;
                 FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
                 totalBytes = ftpResponse.ContentLength;
                 ftpResponse.Close();

@@ -81,9 +81,11 @@ namespace Melvimex.Net
             System.Net.Sockets.Socket s = null;
             try
             {
-                s = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
-                // Only the first resolved address is tried, on the whois port 43.
-                s.Connect(new System.Net.IPEndPoint(System.Net.Dns.GetHostEntry(tld + ".whois-servers.net").AddressList[0], 43));
+                // Only the first resolved address is tried, on the whois port 43, by a socket of
+                // that address's family (IPv4 or IPv6).
+                System.Net.IPAddress address = System.Net.Dns.GetHostEntry(tld + ".whois-servers.net").AddressList[0];
+                s = new System.Net.Sockets.Socket(address.AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+                s.Connect(new System.Net.IPEndPoint(address, 43));
                 s.Send(System.Text.Encoding.ASCII.GetBytes(domain + "\r\n"));
 
                 byte[] recv_buf = new byte[1024];

@@ -973,26 +973,28 @@ namespace Melvimex.Survey.Actions
 
         private static bool SendEmail(EmailSurveyResult settings, string body)
         {
-            System.Net.Mail.MailMessage m = new System.Net.Mail.MailMessage();
-            m.To.Add(settings.To);
-            if (!String.IsNullOrEmpty(settings.CcTo))
+            using (System.Net.Mail.MailMessage m = new System.Net.Mail.MailMessage())
+            using (System.Net.Mail.SmtpClient s = new System.Net.Mail.SmtpClient())
             {
-                m.CC.Add(settings.CcTo);
+                m.To.Add(settings.To);
+                if (!String.IsNullOrEmpty(settings.CcTo))
+                {
+                    m.CC.Add(settings.CcTo);
+                }
+                m.From = new System.Net.Mail.MailAddress(settings.From);
+                m.IsBodyHtml = settings.SendAsHtml;
+                m.Subject = settings.Subject;
+                m.Body = body;
+                s.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
+                s.Host = settings.SmtpServer;
+                s.Port = settings.SmtpPort;
+                if (settings.UseSmtpAuthentication)
+                {
+                    s.Credentials = new System.Net.NetworkCredential(settings.SmtpAccount, settings.SmtpPassword);
+                }
+                s.EnableSsl = settings.UseSSL;
+                s.Send(m);
             }
-            m.From = new System.Net.Mail.MailAddress(settings.From);
-            m.IsBodyHtml = settings.SendAsHtml;
-            m.Subject = settings.Subject;
-            m.Body = body;
-            System.Net.Mail.SmtpClient s = new System.Net.Mail.SmtpClient();
-            s.DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network;
-            s.Host = settings.SmtpServer;
-            s.Port = settings.SmtpPort;
-            if (settings.UseSmtpAuthentication)
-            {
-                s.Credentials = new System.Net.NetworkCredential(settings.SmtpAccount, settings.SmtpPassword);
-            }
-            s.EnableSsl = settings.UseSSL;
-            s.Send(m);
 
             return true;
         }

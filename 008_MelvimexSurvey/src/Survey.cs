@@ -782,7 +782,7 @@ namespace Melvimex.Survey {
             foreach (var a in SurveyActions)
             {
                 // Each action runs in its own try block, so an action that throws does not stop
-                // the later ones, and the failure is not reported.
+                // the later ones; the failure is logged.
                 try
                 {
                     if (a.ActionType == SurveyActionType.ResponseSaved)
@@ -796,9 +796,9 @@ namespace Melvimex.Survey {
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 { 
-                    
+                    log.Error(ex, "The survey action " + a.ActionDataType + " failed");
                 }
             }
         }

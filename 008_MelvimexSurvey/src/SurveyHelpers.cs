@@ -79,7 +79,7 @@ namespace Melvimex.Survey
             public static ResponseInfo<Survey> UpdateSurvey(Survey survey)
             {
                 var db = GetDbContext();
-                var result = db.Surveys.Where(s => s.SurveyCode == survey.SurveyCode).FirstOrDefault();
+                var result = db.Surveys.Where(s => s.SurveyCode == survey.SurveyCode && s.Website == survey.Website).FirstOrDefault();
                 if (result == null) return new ResponseInfo<Survey>(String.Format("The survey '{0}' could not be found in the database", survey.SurveyCode));
                 result.CopyPropertiesFrom(survey, "ID", "Questions", "Responses", "SurveyActions", "Pages", "SurveyStatus");
                 db.SubmitChanges();
@@ -89,7 +89,7 @@ namespace Melvimex.Survey
             public static ResponseInfo<Survey> DeleteSurvey(Survey survey)
             {
                 var db = GetDbContext();
-                var result = db.Surveys.Where(s => s.SurveyCode == survey.SurveyCode).FirstOrDefault();
+                var result = db.Surveys.Where(s => s.SurveyCode == survey.SurveyCode && s.Website == survey.Website).FirstOrDefault();
                 if (result == null) return new ResponseInfo<Survey>(String.Format("The survey '{0}' could not be found in the database", survey.SurveyCode));
                 db.Surveys.DeleteOnSubmit(result);
                 db.SubmitChanges();

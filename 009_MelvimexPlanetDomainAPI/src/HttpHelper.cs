@@ -56,23 +56,19 @@ namespace Melvimex.PlanetDomainAPI
             req.ContentLength = postArray.Length;
 
             // The body has to be written and the stream closed before GetResponse is called.
-            Stream s = req.GetRequestStream();
-            s.Write(postArray,0,postArray.Length);
-            s.Close();
+            using (Stream s = req.GetRequestStream())
+            {
+                s.Write(postArray,0,postArray.Length);
+            }
 
-            WebResponse resp = req.GetResponse();
-            // The HTTP status is written to the console, not to the log.
-            Console.WriteLine(((HttpWebResponse)resp).StatusDescription);
+            using (WebResponse resp = req.GetResponse())
+            using (StreamReader readStream = new StreamReader(resp.GetResponseStream()))
+            {
+                // The HTTP status is written to the console, not to the log.
+                Console.WriteLine(((HttpWebResponse)resp).StatusDescription);
 
-            s = resp.GetResponseStream();
-            StreamReader readStream = new StreamReader(s);
-            string responseString = readStream.ReadToEnd();
-            
-            readStream.Close();
-            s.Close();
-            resp.Close();
-
-            return responseString;
+                return readStream.ReadToEnd();
+            }
         }
 
         private static bool ValidateRemoteCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors policyErrors)

@@ -321,8 +321,9 @@ namespace Melvimex.PlanetDomainAPI
         {
             string s = HttpHelper.DoHttpPost(apiUrl, nameValues);
             log.Debug("Raw Response: " + s);
-            // Empty lines are dropped, so a trailing line break adds no entry.
-            var lines = s.Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries);
+            // Lines end in CR LF or LF, whatever this machine uses. Empty lines are dropped, so a
+            // trailing line break adds no entry.
+            var lines = s.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
 
             var ret = new Dictionary<string, string>();
             foreach (var line in lines)

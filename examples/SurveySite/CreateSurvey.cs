@@ -48,6 +48,7 @@ namespace SurveySite
 			MatrixScaleData scale = new MatrixScaleData { Columns = new List<ScaleColumn> { new ScaleColumn { Value = 1, Label = "Poor" }, new ScaleColumn { Value = 2, Label = "Good" } } };
 			Question(new Question { SurveyID = survey.ID, DisplayIndex = ++index, AnswerDisplayType = AnswerDisplayType.MatrixScale, QuestionText = "Rate the cafe", MaxScore = 2, QuestionDataXml = scale.ToXml() }, "Food", "Prices");
 			Question(survey, ++index, AnswerDisplayType.TextArea, "Anything else?", false);
+			Question(survey, ++index, AnswerDisplayType.DropDownList, "Will you come again?", false, "Yes", "No");
 			Question(survey, ++index, AnswerDisplayType.EndMessage, "Thank you", false);
 			// A completed response is mailed to whoever listens for mail on 127.0.0.1:2525.
 			EmailSurveyResult mail = new EmailSurveyResult { SmtpServer = "127.0.0.1", SmtpPort = 2525, From = "survey@localhost", To = "owner@localhost", Subject = "Visitor survey response" };

@@ -1,7 +1,8 @@
 // Stand-in for the domain registrar's HTTPS API (the TLDServlet that part 009 posts to), which
 // cannot be reached here. It listens on 127.0.0.1:443 with a certificate for the registrar's host
 // names (see make-certificate), keeps its own users and domains (starting from registry.txt) and
-// answers domain.lookup, user.verify, user.add and domain.register in key=value lines.
+// answers domain.lookup, user.verify, user.add and domain.register in key=value lines, each ended
+// by CR LF.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -170,11 +171,11 @@ namespace Registrar
 			}
 
 			StringBuilder sb = new StringBuilder();
-			sb.Append("operation=" + operation + "\n");
-			sb.Append("success=" + (error == null ? "TRUE" : "FALSE") + "\n");
-			sb.Append("comment=" + (error == null ? "Completed" : "Failed") + "\n");
-			foreach (KeyValuePair<string, string> kv in reply) sb.Append(kv.Key + "=" + kv.Value + "\n");
-			if (error != null) sb.Append("error.code.1=" + error.Split('|')[0] + "\nerror.desc.1=" + error.Split('|')[1] + "\n");
+			sb.Append("operation=" + operation + "\r\n");
+			sb.Append("success=" + (error == null ? "TRUE" : "FALSE") + "\r\n");
+			sb.Append("comment=" + (error == null ? "Completed" : "Failed") + "\r\n");
+			foreach (KeyValuePair<string, string> kv in reply) sb.Append(kv.Key + "=" + kv.Value + "\r\n");
+			if (error != null) sb.Append("error.code.1=" + error.Split('|')[0] + "\r\nerror.desc.1=" + error.Split('|')[1] + "\r\n");
 			return sb.ToString();
 		}
 
