@@ -109,6 +109,7 @@ namespace Melvimex.Tests
 			// A caller's stream is read again from its start on each enumeration.
 			StreamReader reader = Reader("Name\r\nOne\r\n\"Two\r\nlines\"\r\n");
 			IEnumerable<Product> read = cc.Read<Product>(reader);
+			Assert.Equal("One", read.First().ProductName);
 			Assert.Equal(new[] { "One", "Two\r\nlines" }, read.Select(x => x.ProductName));
 			Assert.Equal(2, read.Count());
 			Assert.Throws<BadStreamException>(() => cc.Read<Product>((StreamReader)null, null).ToList());

@@ -223,14 +223,21 @@ namespace Melvimex.Tests
 			Assert.All(empty.Questions.SelectMany(q => q.Answers), a => Assert.Equal(0f, a.Percentage));
 
 			Answer(survey, "1", colour, "Red", city, "Perth", extras, "Wifi" + nl + "Parking" + nl);
-			Answer(survey, "2", colour, "Red", city, "Perth", extras, "Wifi" + nl);
+			Answer(survey, "2", colour, "Other", city, "Perth", extras, "Wifi" + nl);
 			Answer(survey, "3", colour, "Blue", city, "Hobart");
-			Answer(survey, "4", colour, "Red", city, "Perth");
+			Answer(survey, "4", colour, "Other", city, "Perth");
+			// Two respondents give the same other colour.
+			using (var db = new DatabaseDataContext(connectionString))
+			{
+				db.Questions.Single(q => q.ID == colour.ID).AllowOtherResponse = true;
+				foreach (ResponseAnswer a in db.ResponseAnswers.AsEnumerable().Where(a => a.AnswerValue == "Other")) a.OtherValue = "Crimson";
+				db.SubmitChanges();
+			}
 
 			SurveyReport report = SurveyHelpers.Reports.GetSurveyReport("REPORT", null, null);
 			Assert.Equal(4, report.Responses);
 			SurveyReportQuestion colours = report.Questions.Single(q => q.Question == "Colour");
-			Assert.Equal(new[] { "Red:3:0.75", "Blue:1:0.25" }, colours.Answers.Select(a => a.Answer + ":" + a.Count + ":" + a.Percentage));
+			Assert.Equal(new[] { "Red:1:0.25", "Blue:1:0.25", "Other: Crimson:2:0.5" }, colours.Answers.Select(a => a.Answer + ":" + a.Count + ":" + a.Percentage));
 			SurveyReportQuestion cities = report.Questions.Single(q => q.Question == "City");
 			Assert.Equal(new[] { "Hobart:1:0.25", "Perth:3:0.75" }, cities.Answers.Select(a => a.Answer + ":" + a.Count + ":" + a.Percentage));
 			SurveyReportQuestion extra = report.Questions.Single(q => q.Question == "Extras");
