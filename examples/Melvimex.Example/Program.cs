@@ -36,7 +36,7 @@ namespace Melvimex.Example
 
 		private static void ExtensionMethods()
 		{
-			Console.WriteLine("== 004 ExtensionMethods");
+			Console.WriteLine("== Melvimex.ExtensionMethods");
 			Console.WriteLine("Proper case: " + "mcdonald  SMITH".ToProperCase());
 			string secret = "a secret".Encrypt("pass", "salt value");
 			Console.WriteLine("Encrypted: " + secret + " -> " + secret.Decrypt("pass", "salt value"));
@@ -55,7 +55,7 @@ namespace Melvimex.Example
 
 		private static void Core()
 		{
-			Console.WriteLine("== 005 Melvimex core");
+			Console.WriteLine("== Melvimex");
 			string csv = Path.GetTempFileName();
 			new CsvContext().Write(new[] { new DateRange { From = new DateTime(2024, 1, 1), To = new DateTime(2024, 6, 30) }, new DateRange { From = new DateTime(2023, 1, 1), To = new DateTime(2023, 3, 31) } }, csv);
 			Console.Write("CSV written:\n" + File.ReadAllText(csv));
@@ -100,7 +100,7 @@ namespace Melvimex.Example
 
 		private static void Globalisation()
 		{
-			Console.WriteLine("== 001 Globalisation");
+			Console.WriteLine("== Melvimex.Globalisation");
 			GlobalisationHelper.ConnectionString = CreateDatabase("GlobalisationDB.sql", "/tmp/melvimex-example/Globalisation.sdf");
 			LinqHelper<Melvimex.Globalisation.DatabaseDataContext> helper = new LinqHelper<Melvimex.Globalisation.DatabaseDataContext> { ConnectionString = GlobalisationHelper.ConnectionString };
 			helper.Insert(new CountryInfo { CountryCode = "AU", CountryName = "Australia", AddressFields = "Street,Suburb,State", DiallingCode = 61 });
@@ -114,7 +114,7 @@ namespace Melvimex.Example
 
 		private static void Prospecting()
 		{
-			Console.WriteLine("== 002 Prospecting");
+			Console.WriteLine("== Melvimex.Prospecting");
 			// ProspectHelper's connection string comes from App.config's applicationSettings.
 			CreateDatabase("ProspectingDB.sql", "/tmp/melvimex-example/Prospecting.sdf");
 			Company company = new Company { TradingName = "Acme Fitness", CountryCode = "AU", PostalCode = "3000", OwnedBy = 1, CreatedBy = 1, CreatedDate = DateTime.Now, ProspectStatus = ProspectStatus.Prospect, MonthlyRecurring = 99m };
@@ -131,7 +131,7 @@ namespace Melvimex.Example
 
 		private static void Surveys()
 		{
-			Console.WriteLine("== 008 Survey");
+			Console.WriteLine("== Melvimex.Survey");
 			SurveyHelpers.ConnectionString = CreateDatabase("SurveyDB.sql", "/tmp/melvimex-example/Survey.sdf");
 			Melvimex.Survey.Survey survey = SurveyHelpers.Admin.InsertSurvey(new Melvimex.Survey.Survey { Website = "example.org", Title = "Visitor survey", CreatedBy = "admin", SurveyStatus = SurveyStatusType.Active }, 6).Data;
 			Question visit = SurveyHelpers.Admin.InsertQuestion(new Question { SurveyID = survey.ID, DisplayIndex = 1, AnswerDisplayType = AnswerDisplayType.RadioButtons, QuestionText = "How was your visit?" }).Data;
@@ -150,7 +150,7 @@ namespace Melvimex.Example
 
 		private static void Geocoder()
 		{
-			Console.WriteLine("== 007 Geocoder");
+			Console.WriteLine("== Melvimex.Geocoder");
 			foreach (string[] address in new[] { new[] { "300 Collins Street", "Melbourne", "VIC", "3000" }, new[] { "1 Macquarie Street", "Sydney", "NSW", "2000" }, new[] { "1 Nowhere Road", "Atlantis", "XX", "0000" } })
 			{
 				GeocoderResult result = GeocoderHelper.GeocodeStreetAddress(address[0], address[1], address[2], address[3]);
@@ -160,7 +160,7 @@ namespace Melvimex.Example
 
 		private static void Net()
 		{
-			Console.WriteLine("== 006 Net");
+			Console.WriteLine("== Melvimex.Net");
 			// whois-servers.txt names the whois stand-in on 127.0.0.1 for .com and .au.
 			Whois.Initialize("whois-servers.txt", true);
 			foreach (string domain in new[] { "example.com", "no-such-name-here.com" })
@@ -177,7 +177,7 @@ namespace Melvimex.Example
 
 		private static void Registrar()
 		{
-			Console.WriteLine("== 009 PlanetDomainAPI");
+			Console.WriteLine("== Melvimex.PlanetDomainAPI");
 			// The registrar's test address reaches the stand-in through the hosts-file line.
 			PlanetDomainHelper helper = new PlanetDomainHelper { DefaultTechID = "1001", DefaultAdminID = "1001", DefaultBillingID = "1001" };
 			Console.WriteLine("example-shop.com available: " + helper.IsDomainAvailable("example-shop.com").Available + "; example.com available: " + helper.IsDomainAvailable("example.com").Available);

@@ -1,4 +1,4 @@
-// Stand-in for the domain registrar's HTTPS API (the TLDServlet that part 009 posts to), which
+// Stand-in for the domain registrar's HTTPS API (the TLDServlet that Melvimex.PlanetDomainAPI posts to), which
 // cannot be reached here. It listens on 127.0.0.1:443 with a certificate for the registrar's host
 // names (see make-certificate), keeps its own users and domains (starting from registry.txt) and
 // answers domain.lookup, user.verify, user.add and domain.register in key=value lines, each ended
