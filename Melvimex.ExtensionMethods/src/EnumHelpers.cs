@@ -138,9 +138,7 @@ namespace Melvimex.ExtensionMethods
 
                 foreach (var val in Enum.GetValues(typeof(T)))
                 {
-                    object value = (object)val;
-
-                    Enum e = value as Enum;
+                    Enum e = val as Enum;
                     string text = e.Description();
                     EnumListItem<T> item = new EnumListItem<T>((T)val, text);
 

@@ -221,8 +221,7 @@ namespace Melvimex.ExtensionMethods
                 context.SubmitChanges();
             }
 
-            TTable returnVal = (TTable)updatedItem;
-            return returnVal;
+            return (TTable)updatedItem;
         }
 
         /// <summary>

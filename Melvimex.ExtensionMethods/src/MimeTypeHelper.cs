@@ -31,7 +31,7 @@ namespace Melvimex.ExtensionMethods
             switch (helperType)
             {
                 case MimeHelperType.FileData:
-                    return MimeTypeHelper.FindMimeTypeFromFileData(fileName, (string)null);
+                    return MimeTypeHelper.FindMimeTypeFromFileData(fileName, null);
                 case MimeHelperType.Registry:
                     return MimeTypeHelper.FindMimeTypeFromRegistry(fileName);
                 default:
@@ -82,10 +82,10 @@ namespace Melvimex.ExtensionMethods
             
             // If no type was returned, the pointer stays zero, PtrToStringUni returns null, and
             // FreeCoTaskMem does nothing.
-            String mime1 = Marshal.PtrToStringUni(mimeTypePtr);
+            String mime = Marshal.PtrToStringUni(mimeTypePtr);
             Marshal.FreeCoTaskMem(mimeTypePtr);
 
-            return mime1;
+            return mime;
         }
 
         /// <summary>
@@ -100,8 +100,8 @@ namespace Melvimex.ExtensionMethods
             string mimeType = "application/unknown";
             // GetExtension keeps the leading dot, such as ".pdf", which matches the key names
             // under the classes root.
-            string exstension = Path.GetExtension(fileName).ToLower();
-            RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey(exstension);
+            string extension = Path.GetExtension(fileName).ToLower();
+            RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey(extension);
 
             if (registryKey != null && registryKey.GetValue("Content Type") != null)
                 mimeType = registryKey.GetValue("Content Type").ToString();
@@ -121,11 +121,11 @@ namespace Melvimex.ExtensionMethods
             string mimeType = "application/unknown";
             // The lookup uses the lowercased extension with its dot, so list keys must be
             // lowercase and dotted to match, such as ".pdf".
-            string exstension = Path.GetExtension(fileName).ToLower();
+            string extension = Path.GetExtension(fileName).ToLower();
 
-            if (ExtensionMethodsSettings.MimeTypes.ContainsKey(exstension))
+            if (ExtensionMethodsSettings.MimeTypes.ContainsKey(extension))
             {
-                mimeType = ExtensionMethodsSettings.MimeTypes[exstension];
+                mimeType = ExtensionMethodsSettings.MimeTypes[extension];
             }
 
             return mimeType;

@@ -404,11 +404,9 @@ namespace Melvimex.ExtensionMethods
 				throw new ArgumentException("An encoding scheme must be specified");
 			}
 
-			Type type = typeof(T);
-
 			using (Stream stream = str.ToStream(encoding))
 			{
-				XmlSerializer serializer = new XmlSerializer(type);
+				XmlSerializer serializer = new XmlSerializer(typeof(T));
 				return (T)serializer.Deserialize(stream);
 			}
 		}
@@ -449,8 +447,7 @@ namespace Melvimex.ExtensionMethods
 		/// </summary>
 		public static T ToObjectFromBase64<T>(this string str)
 		{
-			Type type = typeof(T);
-			return (T)str.ToObjectFromBase64(type);
+			return (T)str.ToObjectFromBase64(typeof(T));
 		}
 
 		/// <summary>
@@ -645,8 +642,7 @@ namespace Melvimex.ExtensionMethods
                 if (uc != UnicodeCategory.NonSpacingMark)
                     sb.Append(normalizedString[i]);
             }
-            string temp = sb.ToString().Normalize(NormalizationForm.FormC);
-            return temp ;
+            return sb.ToString().Normalize(NormalizationForm.FormC);
         }
 
         /// <summary>

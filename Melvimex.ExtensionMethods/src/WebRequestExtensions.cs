@@ -19,7 +19,7 @@ namespace Melvimex.ExtensionMethods
         /// <returns>An object which contains details of the transfer.</returns>
         public static FileTransferResponse DownloadFile(this HttpWebRequest request, string savePath)
         {
-            return DownloadFile((WebRequest)request, null, ExtensionMethodsSettings.DefaultWebProxy, GetDownloadRequestMethod(request), ExtensionMethodsSettings.DefaultBufferSize, savePath, null);
+            return DownloadFile(request, null, ExtensionMethodsSettings.DefaultWebProxy, GetDownloadRequestMethod(request), ExtensionMethodsSettings.DefaultBufferSize, savePath, null);
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace Melvimex.ExtensionMethods
         /// <returns>An object which contains details of the transfer.</returns>
         public static FileTransferResponse DownloadFile(this HttpWebRequest request, string savePath, EventHandler<FileProgressEventArgs> progressHandler)
         {
-            return DownloadFile((WebRequest)request, null, ExtensionMethodsSettings.DefaultWebProxy, GetDownloadRequestMethod(request), ExtensionMethodsSettings.DefaultBufferSize, savePath, progressHandler);
+            return DownloadFile(request, null, ExtensionMethodsSettings.DefaultWebProxy, GetDownloadRequestMethod(request), ExtensionMethodsSettings.DefaultBufferSize, savePath, progressHandler);
         }
 
         /// <summary>
