@@ -23,10 +23,8 @@ namespace Melvimex.DataBinding
             propertyBag = new Dictionary<PropertyInfo, object>();
 
             Type type = source.GetType();
-            PropertyInfo propertyInfo;
-            foreach (PropertyInfo info in type.GetProperties())
+            foreach (PropertyInfo propertyInfo in type.GetProperties())
             {
-                propertyInfo = info;
                 if (propertyInfo.CanWrite && propertyInfo.CanRead)
                 {
                     // Values are stored as returned, so for a reference-type property the snapshot

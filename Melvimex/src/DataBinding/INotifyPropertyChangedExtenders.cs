@@ -56,9 +56,9 @@ namespace Melvimex.DataBinding
                 // Unsubscribe before restoring, otherwise each SetValue below would be recorded as
                 // a new history entry while the object is still in the bag.
                 obj.PropertyChanged -= new PropertyChangedEventHandler(obj_PropertyChanged);
-                EditableObjectHistory oldHistoryItem = objectBag[obj];
+                EditableObjectHistory history = objectBag[obj];
                 //retrieve the first item in the history bag
-                EditableObjectHistoryItem firstHistoryItem = oldHistoryItem[0];
+                EditableObjectHistoryItem firstHistoryItem = history[0];
                 //Revert value of each property
                 foreach (var key in firstHistoryItem.PropertyBag.Keys)
                 {

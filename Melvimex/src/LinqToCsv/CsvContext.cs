@@ -72,8 +72,7 @@ namespace Melvimex.LinqToCsv
 		{
 			// Nothing is opened or read here: ReadData is an iterator, so the file is opened when
 			// the result is first enumerated, and opened again on each new enumeration.
-			IEnumerable<T> retVal = ReadData<T>(fileName: fileName, stream: null, fileDescription: fileDescription);
-			return retVal;
+			return ReadData<T>(fileName: fileName, stream: null, fileDescription: fileDescription);
 		}
 
 		/// <summary>

@@ -86,8 +86,8 @@ namespace Melvimex.LinqToCsv
                       row[i].LineNbr, m_fileName);
                 }
 
-                // int.MaxValue is CsvColumnAttribute's default, meaning no FieldIndex was set.
-                if (! m_fileDescription.FirstLineHasColumnNames && info.index == int.MaxValue)
+                // mc_DefaultFieldIndex means no FieldIndex was set.
+                if (! m_fileDescription.FirstLineHasColumnNames && info.index == CsvColumnAttribute.mc_DefaultFieldIndex)
                 {
                     // We have no way of determining which fields the present data fields correspond to.
                     // Field doesn't have an index, and we don't have column names either.
