@@ -157,8 +157,7 @@ namespace Melvimex.Net
         {
             try
             {
-                ManagementClass s = null;
-                s = Connect("MicrosoftDNS_Zone");
+                ManagementClass s = Connect("MicrosoftDNS_Zone");
                 ManagementBaseObject inParams = s.GetMethodParameters("CreateZone");
                 inParams["ZoneName"] = domain;
                 inParams["ZoneType"] = 0; //0 means primary zone, see http://msdn2.microsoft.com/en-us/library/ms682009(VS.85).aspx
@@ -186,8 +185,7 @@ namespace Melvimex.Net
         {
             try
             {
-                ManagementClass s = null;
-                s = Connect("MicrosoftDNS_AType");
+                ManagementClass s = Connect("MicrosoftDNS_AType");
                 ManagementBaseObject inParams = s.GetMethodParameters("CreateInstanceFromPropertyData");
                 inParams["DnsServerName"] = dnsServer;
                 inParams["ContainerName"] = domain;
@@ -218,8 +216,7 @@ namespace Melvimex.Net
             
             try
             {
-                ManagementClass s = null;
-                s = Connect("MicrosoftDNS_CNAMEType");
+                ManagementClass s = Connect("MicrosoftDNS_CNAMEType");
                 ManagementBaseObject inParams = s.GetMethodParameters("CreateInstanceFromPropertyData");
                 inParams["DnsServerName"] = dnsServer;
                 inParams["ContainerName"] = domain;
@@ -241,8 +238,7 @@ namespace Melvimex.Net
 
             try
             {
-                ManagementClass s = null;
-                s = Connect("MicrosoftDNS_MXType");
+                ManagementClass s = Connect("MicrosoftDNS_MXType");
                 ManagementBaseObject inParams = s.GetMethodParameters("CreateInstanceFromPropertyData");
                 inParams["DnsServerName"] = dnsServer;
                 inParams["ContainerName"] = domain;
@@ -265,8 +261,7 @@ namespace Melvimex.Net
         {
             try
             {
-                ManagementClass s = null;
-                s = Connect(@"MicrosoftDNS_TXTType");
+                ManagementClass s = Connect(@"MicrosoftDNS_TXTType");
                 ManagementBaseObject inParams = s.GetMethodParameters("CreateInstanceFromPropertyData");
                 inParams["DnsServerName"] = dnsServer;
                 inParams["ContainerName"] = domain;
@@ -286,8 +281,7 @@ namespace Melvimex.Net
         {
             try
             {
-                ManagementClass s = null;
-                s = Connect(@"MicrosoftDNS_SRVType");
+                ManagementClass s = Connect(@"MicrosoftDNS_SRVType");
                 ManagementBaseObject inParams = s.GetMethodParameters("CreateInstanceFromPropertyData");
                 inParams["DnsServerName"] = dnsServer;
                 inParams["ContainerName"] = domain;

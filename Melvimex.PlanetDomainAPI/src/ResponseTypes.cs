@@ -44,10 +44,10 @@ namespace Melvimex.PlanetDomainAPI
                     // skipped silently. Errors then holds only the complete pairs.
                     try
                     {
-                        int c = Int32.Parse(nameValues[key]);
-                        string d = nameValues[key.Replace(".code.", ".desc.")];
+                        int code = Int32.Parse(nameValues[key]);
+                        string description = nameValues[key.Replace(".code.", ".desc.")];
 
-                        errors.Add(new ResponseError(c,d));
+                        errors.Add(new ResponseError(code, description));
                     }
                     catch (Exception)
                     {

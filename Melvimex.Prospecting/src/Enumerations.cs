@@ -206,7 +206,7 @@ namespace Melvimex.Prospecting
     }
 
     /// <summary>
-    /// Vacation also exists in TaskRegarding with a different value (16 here versus 5), so the two
+    /// Vacation also exists in TaskRegarding with a different value (5 here versus 16), so the two
     /// enums must not be cast into each other.
     /// </summary>
     public enum TaskType

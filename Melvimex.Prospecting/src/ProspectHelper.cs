@@ -119,7 +119,7 @@ namespace Melvimex.Prospecting
             // ContainsInsensitive is an extension method that LINQ to SQL cannot translate. Every
             // company in the agency/agent scope is therefore loaded before filtering.
             var q2 = q.ToList().AsQueryable().Where(d =>
-                ((int)status == 0 || (int)d.ProspectStatus == (int)status)
+                (status == ProspectStatus.Unknown || d.ProspectStatus == status)
                 && (
                     (keywords == null || keywords.Length == 0)
                     ||
@@ -154,10 +154,10 @@ namespace Melvimex.Prospecting
                     && (agentID == null || d.AccountManagerID == agentID)
                     orderby d.CreatedDate descending
                     select d;
-            // A ContactType value of 0 means no type filter. All keywords must match the primary
+            // ContactType.Unknown means no type filter. All keywords must match the primary
             // contact's FirstLastName, ignoring case.
             var q2 = q.ToList().AsQueryable().Where(d =>
-                    ((int)type == 0 || (d.PrimaryContact != null && (int)d.PrimaryContact.ContactType == (int)type))
+                    (type == ContactType.Unknown || (d.PrimaryContact != null && d.PrimaryContact.ContactType == type))
                     && (
                         (keywords == null || keywords.Length == 0)
                         ||
@@ -199,7 +199,7 @@ namespace Melvimex.Prospecting
                         ||
                         keywords.All(s => d.Title.ContainsInsensitive(s))
                     )
-                    && ((int)status == 0 || (int)d.Status == (int)status)
+                    && (status == SalesOpportunityStatus.Unknown || d.Status == status)
                 );
             // The total is taken before paging so callers can work out the page count.
             response.TotalRecords = q2.Count();

@@ -854,8 +854,7 @@ namespace Melvimex.Survey.WebControls
 
         private Survey GetSurvey()
         {
-            var survey = SurveyHelpers.Runtime.GetSurvey(SurveyCode);
-            return survey;
+            return SurveyHelpers.Runtime.GetSurvey(SurveyCode);
         }
 
         private Response GetResponse(Survey survey)

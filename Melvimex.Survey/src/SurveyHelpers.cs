@@ -194,7 +194,7 @@ namespace Melvimex.Survey
             public static Survey GetSurvey(string surveyCode)
             {             
                 var db = GetDbContext();
-                return db.Surveys.Where(s => s.SurveyCode == surveyCode && s.SurveyStatusType == 1).FirstOrDefault();
+                return db.Surveys.Where(s => s.SurveyCode == surveyCode && s.SurveyStatusType == (int)SurveyStatusType.Active).FirstOrDefault();
             }
 
             public static Response SaveResponse(Response response, List<ResponseAnswer> answers)
