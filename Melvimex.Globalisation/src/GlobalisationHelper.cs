@@ -48,9 +48,7 @@ namespace Melvimex.Globalisation
             {
                 var dc = GetDbContext();
                 // Disabled countries are treated as not found, even when the code exists.
-                var result = dc.CountryInfos.Where(country => country.IsDisabled == false && country.CountryCode == countryCode).FirstOrDefault();
-
-                return result;
+                return dc.CountryInfos.Where(country => country.IsDisabled == false && country.CountryCode == countryCode).FirstOrDefault();
             }
             catch
             {
@@ -76,10 +74,7 @@ namespace Melvimex.Globalisation
                 // Only the country filter runs in the database; the case-insensitive name or code
                 // match runs in memory over that country's regions.
                 var regions = dc.RegionInfos.Where(r=>r.CountryCode == countryCode).ToList();
-                var region = regions.Where(r=>r.RegionName.ToUpper() == regionName || (r.RegionCode != null && r.RegionCode.ToUpper() == regionName)).FirstOrDefault();
-
-
-                return region;
+                return regions.Where(r=>r.RegionName.ToUpper() == regionName || (r.RegionCode != null && r.RegionCode.ToUpper() == regionName)).FirstOrDefault();
             }
             catch (Exception)
             {
@@ -94,9 +89,7 @@ namespace Melvimex.Globalisation
                 var dc = GetDbContext();
                 // Matches postcode and country exactly, so a district may only be found through
                 // its region's country.
-                var districts = dc.DistrictInfos.Where(p => p.PostalCode == postCode && p.RegionInfo.CountryCode == countryCode).ToList();
-
-                return districts;
+                return dc.DistrictInfos.Where(p => p.PostalCode == postCode && p.RegionInfo.CountryCode == countryCode).ToList();
             }
             catch
             {

@@ -1027,26 +1027,20 @@ namespace Melvimex.Prospecting
 		/// </summary>
 		public CompanyContact GetContact(Guid id)
 		{
-			var item = Contacts.Where(c => c.Id == id).FirstOrDefault();
-
-			return item;
+			return Contacts.Where(c => c.Id == id).FirstOrDefault();
 		}
 
 
 		public CompanyLocation GetLocation(Guid id)
 		{
-			var item = Locations.Where(l => l.Id == id).FirstOrDefault();
-
-			return item;
+			return Locations.Where(l => l.Id == id).FirstOrDefault();
 		}
 
 		public SalesOpportunity GetOpportunity(Guid id)
 		{
 			// Enumerating SalesOpportunities can trigger a database load; the result is null when
 			// no opportunity matches.
-			var item = SalesOpportunities.Where(o => o.ID == id).FirstOrDefault();
-
-			return item;
+			return SalesOpportunities.Where(o => o.ID == id).FirstOrDefault();
 		}
 
         /// <summary>

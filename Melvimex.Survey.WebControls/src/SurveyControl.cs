@@ -872,8 +872,7 @@ namespace Melvimex.Survey.WebControls
             }
 
             // Return a default response not yet in the database
-            response = new Response { SurveyID = survey.ID, LookupField = LookupField, LookupValue = LookupValue, IPAddress = SurveySettings.IPAddress, DateStarted = DateTime.Now, GeoCountry = SurveySettings.GeoCountryCode, GeoRegion = SurveySettings.GeoRegionName };
-            return response;
+            return new Response { SurveyID = survey.ID, LookupField = LookupField, LookupValue = LookupValue, IPAddress = SurveySettings.IPAddress, DateStarted = DateTime.Now, GeoCountry = SurveySettings.GeoCountryCode, GeoRegion = SurveySettings.GeoRegionName };
         }
 
         private void AddControls(Control parent, List<Control> controls)
